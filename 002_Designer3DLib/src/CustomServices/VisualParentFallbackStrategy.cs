@@ -1,0 +1,31 @@
+using System.Collections;
+using System.Windows;
+using System.Windows.Media;
+using AttachedServicesLib;
+
+namespace Designer3DLib.CustomServices
+{
+    public class VisualParentFallbackStrategy : DependencyObject, IServiceLookupFallbackStratergy
+    {
+        public static readonly DependencyProperty KeyProperty = DependencyProperty.Register("Key", typeof(object), typeof(VisualParentFallbackStrategy));
+
+        public object Key
+        {
+            get { return GetValue(KeyProperty); }
+            set { SetValue(KeyProperty, value); }
+        }
+
+        /// <summary>
+        /// Yields at most one object, the direct visual parent; it yields nothing for a
+        /// non-DependencyObject or a root.
+        /// </summary>
+        public IEnumerable GetObjects(object obj)
+        {
+            DependencyObject dependencyObject = obj as DependencyObject;
+            if (dependencyObject == null) yield break;
+            DependencyObject parent = VisualTreeHelper.GetParent(dependencyObject);
+            if (parent == null) yield break;
+            yield return parent;
+        }
+    }
+}

@@ -1,0 +1,50 @@
+namespace Designer3DLib
+{
+    using System;
+    using System.Windows;
+    using System.Windows.Controls;
+    using System.Windows.Input;
+    using System.Physics.RidgedBody.NewtonDynamics;
+    using WPFLibrary;
+
+    /// <summary>
+    /// Interaction logic for HingeJointInfoPanel.xaml
+    /// </summary>
+    public partial class HidgeJointInfoPanel : UserControl, IInfoPanel
+    {
+		/// <summary>
+		/// Read-only from outside; only this class or subclasses set Object.
+		/// </summary>
+		protected static readonly DependencyPropertyKey ObjectPropertyKey = DependencyProperty.RegisterReadOnly("Object", typeof(object), typeof(HidgeJointInfoPanel), null);
+		public static readonly DependencyProperty ObjectProperty = ObjectPropertyKey.DependencyProperty;
+
+
+        public HidgeJointInfoPanel()
+        {
+            InitializeComponent();
+        }
+		public object Object
+		{
+			get { return GetValue(ObjectProperty); }
+			protected set { SetValue(ObjectPropertyKey, value); }
+		}
+
+
+
+        public HidgeJointInfoPanel(HingeJoint joint)
+            : this()
+        {
+            SetValue(ObjectPropertyKey, joint);
+            // DataContext follows Object, so the XAML fields bind to the joint.
+            BindingHelper.SetBinding(this, HidgeJointInfoPanel.DataContextProperty, ObjectProperty);
+        }
+
+
+
+        /// <summary>
+        /// Text input goes through the shared numeric filter.
+        /// </summary>
+        protected void NumberPreviewTextInput(object sender, TextCompositionEventArgs e) { TextBoxTools.NumberPreviewTextInput(sender, e); }
+
+    }
+}
