@@ -14,7 +14,7 @@ namespace AttachedServicesLib
         public object Key;
         public object[] Objects;
 
-        public AttachedServiceException(Type serviceType, object key, object[] objects, string message, Exception innerException) : base(message, innerException)
+        public AttachedServiceException(Type serviceType, object key, object[] objects, string message, Exception innerException = null) : base(message, innerException)
         {
             ServiceType = serviceType;
             Key = key;
@@ -23,7 +23,7 @@ namespace AttachedServicesLib
         /// <summary>
         /// Key and Objects stay null with this constructor.
         /// </summary>
-        public AttachedServiceException(Type serviceType, string message, Exception innerException) : base(message, innerException)
+        public AttachedServiceException(Type serviceType, string message, Exception innerException = null) : base(message, innerException)
         {
             ServiceType = serviceType;
         }

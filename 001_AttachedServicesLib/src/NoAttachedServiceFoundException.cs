@@ -12,7 +12,7 @@ namespace AttachedServicesLib
         /// The message is built before the base constructor runs, so ArrayToTypes fails if objects
         /// is null.
         /// </summary>
-        public NoAttachedServiceFoundException(Type serviceType, object key, object[] objects, Exception innerException) : 
+        public NoAttachedServiceFoundException(Type serviceType, object key, object[] objects, Exception innerException = null) : 
             base(serviceType, key, objects, String.Format(Exceptions.NoAttachedServiceFound, serviceType, ArrayToTypes(key, objects)), innerException)
         {
         }
