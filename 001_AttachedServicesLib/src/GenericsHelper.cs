@@ -22,12 +22,8 @@ namespace AttachedServicesLib
                     if (genericType.GetGenericTypeDefinition().IsAssignableFrom(intfType.GetGenericTypeDefinition()))
                     {
                         //Second check arguments
-                        if (typeArguments.Length > 0)
-                        {
-                            // Only the first interface with a matching definition is tested; a
-                            // later one with fitting arguments is never reached.
-                            return AreArgumentsAssignable(typeArguments, intfType.GetGenericArguments()) ? intfType : null;
-                        }
+                        if (typeArguments.Length > 0 && !AreArgumentsAssignable(typeArguments, intfType.GetGenericArguments()))
+                            continue;
                         return intfType;
                     }
                 }
@@ -51,14 +47,8 @@ namespace AttachedServicesLib
             {
                 if (intfType.IsGenericType && serviceType.IsGenericType)
                 {
-                    if (serviceType.GetGenericTypeDefinition().IsAssignableFrom(intfType.GetGenericTypeDefinition()))
-                    {
-                        // The result of the argument check is negated here and any generic
-                        // interface that does not match makes this return true. Only the first
-                        // generic interface is ever inspected.
-                        return !AreArgumentsAssignable(serviceType.GetGenericArguments(), intfType.GetGenericArguments());
-                    }
-                    else
+                    if (serviceType.GetGenericTypeDefinition().IsAssignableFrom(intfType.GetGenericTypeDefinition())
+                        && AreArgumentsAssignable(serviceType.GetGenericArguments(), intfType.GetGenericArguments()))
                         return true;
                 }
             }

@@ -9,6 +9,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Markup;
 using System.Windows.Forms;
+using System.Windows.Forms.Integration;
 using System.Diagnostics;
 using System.Xml;
 
@@ -343,14 +344,14 @@ namespace XamlEditor
 		{
 			DesignerGizmos types = DesignerGizmos.None;
 
-			// Builds the flag set from the user's View options; RigidBodies is set twice, which
+			// Builds the flag set from the user's View options; Bodies is set twice, which
 			// has no further effect.
 			if (_user.ShowLocators) types |= DesignerGizmos.Locators;
 			if (_user.ShowNames) types |= DesignerGizmos.Names;
-			if (_user.ShowBodies) types |= DesignerGizmos.RigidBodies;
+			if (_user.ShowBodies) types |= DesignerGizmos.Bodies;
 			if (_user.ShowJoints) types |= DesignerGizmos.Joints;
-			if (_user.ShowCollisionGeometry) types |= DesignerGizmos.CollisionMasks;
-			if (_user.ShowBodies) types |= DesignerGizmos.RigidBodies;
+			if (_user.ShowCollisionGeometry) types |= DesignerGizmos.CollisionGeometry;
+			if (_user.ShowBodies) types |= DesignerGizmos.Bodies;
 
 			return types;
 		}
@@ -406,8 +407,8 @@ namespace XamlEditor
 				// camera no longer writes to user settings.
 				_viewport.Camera.Changed -= new EventHandler(_viewport_Camera_Changed);
 
-				// A viewport that came with the loaded control is taken out of the host here.
-				if (_ownesViewport == false) UnloadOwnedViewport();
+				// A viewport this control created (LoadDocument put it in the host) is taken out here.
+				if (_ownesViewport == true) UnloadOwnedViewport();
 			}
 
 			if (_control != null)

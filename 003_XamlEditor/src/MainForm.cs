@@ -13,6 +13,7 @@ using System.Windows.Media.Media3D;
 using System.Reflection;
 
 using ICSharpCode.TextEditor.Document;
+using ICSharpCode.XmlEditor;
 using System.Threading;
 
 using System.Physics.RidgedBody.NewtonDynamics;
@@ -446,6 +447,8 @@ namespace XamlEditor
             // 
             // treeMenu
             // 
+            this.treeMenu.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            this.treeMenuViewMenu});
             this.treeMenu.Location = new System.Drawing.Point(3, 3);
             this.treeMenu.Name = "treeMenu";
             this.treeMenu.Size = new System.Drawing.Size(602, 24);
@@ -1418,7 +1421,7 @@ namespace XamlEditor
 					treeNode.ImageKey = "scale";
 					treeNode.SelectedImageKey = "scale";
 					break;
-				case "RotationTransform3D":
+				case "RotateTransform3D":
 					treeNode.ImageKey = "rotation";
 					treeNode.SelectedImageKey = "rotation";
 					break;

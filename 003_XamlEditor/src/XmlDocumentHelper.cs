@@ -28,7 +28,7 @@ namespace XamlEditor
         /// parent. The node must be an element with a parent. The old node and its children are
         /// detached, so keep only the returned node.
         /// </summary>
-        public static XmlNode RenameNode(XmlNode node, string newName)
+        public static XmlNode RenameNode(this XmlNode node, string newName)
         {
             // create a replacement node
             XmlNode newNode = node.OwnerDocument.CreateNode(node.NodeType, newName, node.NamespaceURI);
@@ -50,7 +50,7 @@ namespace XamlEditor
         /// Keeps the part after the last dot and replaces the class part: "Box.Material" with
         /// "Sphere" gives "Sphere.Material". Returns null when the name has no dot.
         /// </summary>
-        public static XmlNode RenameNodeClass(XmlNode node, string newClassName)
+        public static XmlNode RenameNodeClass(this XmlNode node, string newClassName)
         {
             Match match = regexNodeExpression.Match(node.Name);
 
@@ -115,7 +115,7 @@ namespace XamlEditor
         /// A present value that fails conversion is rethrown as XmlException with the cause inside.
         /// An empty numeric value becomes default(T), not defaultValue.
         /// </summary>
-        public static T GetAttribute<T>(XmlNode node, string name, T defaultValue)
+        public static T GetAttribute<T>(this XmlNode node, string name, T defaultValue)
         {
             XmlNode attNode = GetAttributeNode(node, name);
 
@@ -153,7 +153,7 @@ namespace XamlEditor
         /// <summary>
         /// Uses zero or false for value types and null for reference types, so int gives 0.
         /// </summary>
-        public static T GetAttribute<T>(XmlNode node, string name)
+        public static T GetAttribute<T>(this XmlNode node, string name)
         {
             return GetAttribute<T>(node, name, (T)(typeof(T).IsValueType ? System.Activator.CreateInstance(typeof(T)) : null));
         }
@@ -449,7 +449,7 @@ namespace XamlEditor
         /// empty prefix. XPath cannot address a default namespace without a prefix, so it is also
         /// registered as "default". Only whether defaultName is null matters.
         /// </summary>
-        public static XmlNamespaceManager CreateNamespaceManager(XmlDocument doc, string defaultName)
+        public static XmlNamespaceManager CreateNamespaceManager(this XmlDocument doc, string defaultName)
         {
             var mgr = new XmlNamespaceManager(doc.NameTable);
 
@@ -473,7 +473,7 @@ namespace XamlEditor
             return mgr;
         }
 
-        public static XmlNamespaceManager CreateNamespaceManager(XmlDocument doc)
+        public static XmlNamespaceManager CreateNamespaceManager(this XmlDocument doc)
         {
             return CreateNamespaceManager(doc, null);
         }
@@ -483,7 +483,7 @@ namespace XamlEditor
         /// this name is cut away. "&lt;a&gt;\n  &lt;b /&gt;\n&lt;/a&gt;" gives "&lt;b /&gt;", and a
         /// self-closing node gives "".
         /// </summary>
-        public static string GetNodeAsText(XmlNode node, bool includeXmlDeclaration, bool removeOuterNode)
+        public static string GetNodeAsText(this XmlNode node, bool includeXmlDeclaration, bool removeOuterNode)
         {
             var settings = new XmlWriterSettings();
             settings.Indent = true;
@@ -572,7 +572,7 @@ namespace XamlEditor
         /// XmlAttributeCollection.Append replaces an attribute of the same name. A null value
         /// leaves the attribute empty.
         /// </summary>
-        public static XmlAttribute AddAttribute(XmlNode node, string qualifiedName, string namespaceURI, string value)
+        public static XmlAttribute AddAttribute(this XmlNode node, string qualifiedName, string namespaceURI, string value)
         {
             XmlAttribute xmlAttributeOne = node.OwnerDocument.CreateAttribute(qualifiedName, namespaceURI);
             node.Attributes.Append(xmlAttributeOne);
@@ -581,7 +581,7 @@ namespace XamlEditor
             return xmlAttributeOne;
         }
 
-        public static XmlAttribute AddAttribute(XmlNode node, string name, string value)
+        public static XmlAttribute AddAttribute(this XmlNode node, string name, string value)
         {
             XmlAttribute xmlAttributeOne = node.OwnerDocument.CreateAttribute(name);
             node.Attributes.Append(xmlAttributeOne);
@@ -590,12 +590,12 @@ namespace XamlEditor
             return xmlAttributeOne;
         }
 
-        public static XmlAttribute AddAttribute(XmlNode node, string name)
+        public static XmlAttribute AddAttribute(this XmlNode node, string name)
         {
             return AddAttribute(node, name, null);
         }
 
-        public static void ImportNamespaces(XmlDocument destDoc, XmlDocument sourceDoc)
+        public static void ImportNamespaces(this XmlDocument destDoc, XmlDocument sourceDoc)
         {
             var sourceNsMgr = CreateNamespaceManager(sourceDoc);
 
@@ -606,7 +606,7 @@ namespace XamlEditor
         /// The manager also lists the built-in prefixes; the empty one and "xmlns" are skipped here
         /// because the default namespace is written in the step above.
         /// </summary>
-        public static void ImportNamespaces(XmlDocument destDoc, XmlNamespaceManager nsSourceManager)
+        public static void ImportNamespaces(this XmlDocument destDoc, XmlNamespaceManager nsSourceManager)
         {
             // set default namespace (xmlns=)
             if (nsSourceManager.DefaultNamespace != "")
