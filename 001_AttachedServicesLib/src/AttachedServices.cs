@@ -458,7 +458,7 @@ namespace AttachedServicesLib
             return t;
         }
 
-        public static T AssertType<T>(object service, object instance) where T:class
+        public static T AssertType<T>(this object service, object instance) where T:class
         {
             return AssertType<T>(service, instance, false);
         }

@@ -8,7 +8,6 @@ using System.Windows.Media.Effects;
 using System.Windows.Media.Media3D;
 using System.Windows.Media.Imaging;
 using System.Windows.Media.Animation;
-using Designer3DLib.HitTesting;
 using System.Physics.RidgedBody.NewtonDynamics;
 using WPFLibrary;
 using Designer3DLib.Services;
@@ -16,7 +15,6 @@ using Designer3DLib.CustomServices;
 using Designer3DLib.Gizmos;
 using Designer3DLib.Gizmos3D;
 using AttachedServicesLib;
-using Designer3DLib.Controls;
 using Designer3DLib.Resources;
 
 namespace Designer3DLib
@@ -444,11 +442,11 @@ namespace Designer3DLib
                     {
                         List<ShowGizmoType> gizmos = new List<ShowGizmoType>();
 
-                        if ((gizmoTypes & DesignerGizmos.Mass) > 0)
+                        if ((gizmoTypes & DesignerGizmos.Bodies) > 0)
                             gizmos.Add(new ShowGizmoType { Key = "Mass", Item = body });
-                        if ((gizmoTypes & DesignerGizmos.Hull) > 0)
+                        if ((gizmoTypes & DesignerGizmos.CollisionGeometry) > 0)
                             gizmos.Add(new ShowGizmoType { Key = "Hull", Item = body });
-                        if ((gizmoTypes & DesignerGizmos.Joint) > 0)
+                        if ((gizmoTypes & DesignerGizmos.Joints) > 0)
                             gizmos.Add(new ShowGizmoType { Key = "Joint", Item = body.Joint });
 
                         foreach (ShowGizmoType gizmoInfo in gizmos)
@@ -477,7 +475,7 @@ namespace Designer3DLib
             }
 
             //Show the name gizmo if enabled...
-            if ((gizmoTypes & DesignerGizmos.Name) > 0)
+            if ((gizmoTypes & DesignerGizmos.Names) > 0)
             {
                 // The name gizmo casts the item to Visual3D, so a named 2D visual reached through
                 // ShowGizmos would throw here.
@@ -487,7 +485,7 @@ namespace Designer3DLib
             }
 
             //Show the locator gizmo if enabled...
-            if ((gizmoTypes & DesignerGizmos.Locator) > 0)
+            if ((gizmoTypes & DesignerGizmos.Locators) > 0)
             {
                 ModelVisual3D visual = item as ModelVisual3D;
                 if (visual != null)

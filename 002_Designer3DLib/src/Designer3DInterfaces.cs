@@ -5,6 +5,14 @@ using Designer3DLib.Services;
 
 namespace Designer3DLib
 {
+	public interface IGizmo
+	{
+	}
+
+	public interface IGizmo3D : IGizmo
+	{
+	}
+
 	public interface IInfoPanel
 	{
 		object Object { get; }

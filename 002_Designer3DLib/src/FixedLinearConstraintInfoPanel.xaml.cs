@@ -5,11 +5,8 @@ namespace Designer3DLib
 {
     public partial class FixedLinearConstraintInfoPanel : IInfoPanel
     {
-        /// <summary>
-        /// Registered with HidgeJointInfoPanel as owner type.
-        /// </summary>
         protected static readonly DependencyPropertyKey ObjectPropertyKey =
-            DependencyProperty.RegisterReadOnly("Object", typeof(object), typeof(HidgeJointInfoPanel), null);
+            DependencyProperty.RegisterReadOnly("Object", typeof(object), typeof(FixedLinearConstraintInfoPanel), null);
 
         /// <summary>
         /// Read-only to callers; only this class and subclasses can set it through the key.

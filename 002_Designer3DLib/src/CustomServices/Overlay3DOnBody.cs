@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Media.Media3D;
 using WPFLibrary.Services;
 using Designer3DLib.Services;
-using Designer3DLib.Resources.ResourceAttachedServices;
 using AttachedServicesLib;
 using System.Physics.RidgedBody.NewtonDynamics;
 

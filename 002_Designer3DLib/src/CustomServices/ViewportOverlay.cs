@@ -6,7 +6,6 @@ using System.Windows.Media;
 using WPFLibrary.Services;
 using WPFLibrary;
 using Designer3DLib.Services;
-using Designer3DLib.Resources.ResourceAttachedServices;
 using Designer3DLib.DefaultServices;
 using WPFLibrary.Services.ShellService;
 using AttachedServicesLib;

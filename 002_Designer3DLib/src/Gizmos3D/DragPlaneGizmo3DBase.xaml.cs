@@ -8,7 +8,7 @@ using VisualTreeHelper = System.Windows.Media.VisualTreeHelper;
 
 namespace Designer3DLib.Gizmos3D
 {
-    public abstract partial class DragPlaneGizmo3DBase : CompoundVisual3D, IInteractiveSurface3D
+    public abstract partial class DragPlaneGizmo3DBase : CompoundVisual3D, IInteractiveSurface3D, IInteractive3D
     {
         #region IInteractive3D Members
 

@@ -12,7 +12,7 @@ using System.Windows.Controls.Primitives;
 
 namespace Designer3DLib.Gizmos3D
 {
-	public partial class LocatorGizmo : CompoundVisual3D, IGizmo3D, IProviderService<IGizmo>
+	public partial class LocatorGizmo : CompoundVisual3D, IGizmo3D, IInteractive3D, IProviderService<IGizmo>
 	{
 		public LocatorGizmo()
 		{

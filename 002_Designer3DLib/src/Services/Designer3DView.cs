@@ -23,6 +23,10 @@ namespace Designer3DLib.Services
 		void Update();
 	}
 
+	public interface IOverlay2DHost : IOverlayHost
+	{
+	}
+
 	public interface IOverlay3DHost : IViewport3DAttachment, IOverlayHost, IEnumerable<IGizmo3D>
 	{
 		/// <summary>

@@ -64,7 +64,7 @@ namespace Designer3DLib.Services
 			return obj != null ? (IOverlayHost)((DependencyObject)obj).GetValue(OverlayProperty) : null;
 		}
 
-		public	static IOverlay3DHost GetHost(IGizmo3D obj)
+		public	static IOverlay3DHost GetHost(this IGizmo3D obj)
 		{
 			return obj != null ? (IOverlay3DHost)((DependencyObject)obj).GetValue(OverlayProperty) : null;
 		}
@@ -79,7 +79,7 @@ namespace Designer3DLib.Services
 		/// <summary>
 		/// Returns null when no overlay is found up the chain.
 		/// </summary>
-		public	static Designer3D GetDesigner(DependencyObject obj)
+		public	static Designer3D GetDesigner(this DependencyObject obj)
 		{
 			IDesignerOverlay	overlay	=	OverlayServices.GetOverlayInherited(obj);
 			return overlay != null ? overlay.Designer : null;

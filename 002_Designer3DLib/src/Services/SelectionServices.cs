@@ -1,4 +1,5 @@
 using System.Windows;
+using AttachedServicesLib;
 using System.Windows.Media.Media3D;
 using WPFLibrary;
 
