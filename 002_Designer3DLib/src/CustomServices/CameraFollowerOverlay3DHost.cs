@@ -7,7 +7,6 @@ using System.Windows.Media;
 using System.Windows.Media.Media3D;
 using WPFLibrary.Services.ShellService;
 using Designer3DLib.Services;
-using Designer3DLib.Resources.ResourceAttachedServices;
 using AttachedServicesLib;
 using Designer3DLib.Resources;
 using Designer3DLib.DefaultServices;
@@ -21,7 +20,7 @@ namespace Designer3DLib.CustomServices
 	/// </summary>
 	[TemplatePart(Name = "PART_Viewport3D", Type = typeof(Viewport3D))]
 	[TemplatePart(Name = "PART_GizmoHost", Type = typeof(ModelVisual3D))]
-	public class CameraFollowerOverlay3DHost : ViewportAttachmentBase, IOverlay3DHost
+	public class CameraFollowerOverlay3DHost : ViewportAttachmentBase, IOverlay3DHost, IDesignerOverlay3DInteraction
 	{
 		#region Class Variables
 		private ModelVisual3D _PART_GizmoHost;
@@ -359,7 +358,7 @@ namespace Designer3DLib.CustomServices
 			else AttachedServices.CallService<IRefreshNotify>(new object[] { updateGizmo }, (refresh) => refresh.Refresh());
 			if (updateGizmo == null)
 			{
-				foreach (var gizmoPair in this)
+				foreach (var gizmoPair in gizmos)
 				{
 					gizmo = gizmoPair;
 					UpdateStratergy(gizmo);

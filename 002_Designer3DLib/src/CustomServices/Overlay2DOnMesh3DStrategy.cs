@@ -56,11 +56,10 @@ namespace Designer3DLib.CustomServices
 				if		(tPoint.Y	<	miny)			miny	=	tPoint.Y;
 				if		(tPoint.Y	>	maxy)			maxy	=	tPoint.Y;
 			}
-			// Centres the element horizontally on the box and puts its top at the box's vertical
-			// middle; with no points the result stays at the sentinel values. Example: X from 100
-			// to 300 with width 50 gives 175.
+			// Centres the element on the box; with no points the result stays at the sentinel
+			// values. Example: X from 100 to 300 with width 50 gives 175.
 			return	new Point(	minx + ((maxx - minx - size.Width) / 2),
-									miny + ((maxy - miny) / 2)	);
+									miny + ((maxy - miny - size.Height) / 2)	);
 		}
 		#endregion
 

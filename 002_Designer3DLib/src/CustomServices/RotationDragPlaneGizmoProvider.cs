@@ -60,10 +60,10 @@ namespace Designer3DLib.CustomServices
         {
 
             var gizmo = new RotationPlaneGizmo3D(Axis, 0.7);
-            // Skipped for Z because the circle already lies in the XY plane; other axes get a
-            // 90-degree rotation about the axis itself.
+            // Skipped for Z because the circle already lies in the XY plane; other axes get the
+            // rotation that turns Z onto the axis, so the ring stands perpendicular to it.
             if (Axis != MatrixHelper.ZAxis)
-                gizmo.Transform = new RotateTransform3D(new QuaternionRotation3D(new Quaternion(Axis, 90)));
+                gizmo.Transform = new RotateTransform3D(new QuaternionRotation3D(new Quaternion(Vector3D.CrossProduct(MatrixHelper.ZAxis, Axis), Vector3D.AngleBetween(MatrixHelper.ZAxis, Axis))));
             var modelVisual3D = Visual as ModelVisual3D;
             if (modelVisual3D != null)
                 modelVisual3D.Children.Add(gizmo);

@@ -69,7 +69,7 @@ namespace Designer3DLib.CustomServices
                 IOverlay2DHost host = (IOverlay2DHost)OverlayServices.GetOverlayInherited((DependencyObject)gizmo);
                 host.RemoveGizmo(stringGizmo);
 
-                ((DependencyObject)gizmo).ClearValue(CanvasOverlay2DHost.CanSplitoutProperty);
+                ((DependencyObject)gizmo).ClearValue(StringGizmoProperty);
             }
             OverlayServices.SetIsLayoutStratergyEnabled((DependencyObject)gizmo, true);
         }

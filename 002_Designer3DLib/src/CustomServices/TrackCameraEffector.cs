@@ -59,9 +59,7 @@ namespace Designer3DLib.CustomServices
             // Keeps the camera at the same distance from the pivot while rotating around it.
             Point3D newPosition = start - (startLookDirection * trackPointDistance);
 
-            // The camera is re-aimed at the old track point, not the pivot, so the view turns
-            // toward the default point after moving.
-            endLookDirection = trackPoint - newPosition;
+            endLookDirection = start - newPosition;
             endLookDirection.Normalize();
 
             // Only writes when something changed, avoiding redundant camera property updates.

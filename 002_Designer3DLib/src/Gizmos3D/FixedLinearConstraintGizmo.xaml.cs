@@ -56,9 +56,8 @@ namespace Designer3DLib.Gizmos3D
             {
                 scaleTransform3D.ScaleX = scaleTransform3D.ScaleY = scaleTransform3D.ScaleZ = 0;
             }
-            // A constraint limit is used unscaled, while the joint fallback is divided by 50 like
-            // the arrow; e.g. joint MaxForce 100 gives an offset of 2.
-            _limitTranslation.OffsetZ = Constraint.MaxForce > 0 ? Constraint.MaxForce : Joint.MaxForce / 50;
+            // The limit is divided by 50 like the arrow; e.g. MaxForce 100 gives an offset of 2.
+            _limitTranslation.OffsetZ = (Constraint.MaxForce > 0 ? Constraint.MaxForce : Joint.MaxForce) / 50;
             if (_forceOverlay != null)
                 _forceOverlay.Force = Constraint.Force;
         }

@@ -41,9 +41,9 @@ namespace Designer3DLib.Gizmos3D
             // normalizing gives NaN.
             var right = Vector3D.CrossProduct(up, pToWorld);
             right.Normalize();
-            MatrixHelper.SetFrontVector(ref matrix, right);
+            MatrixHelper.SetFrontVector(ref matrix, pToWorld);
             MatrixHelper.SetUpVector(ref matrix, up);
-            MatrixHelper.SetRightVector(ref matrix, pToWorld);
+            MatrixHelper.SetRightVector(ref matrix, right);
             matrix.Append(matrixScale);
             // The transform is replaced only when it changed, so unneeded invalidation is avoided.
             if (matrix != Transform.Value)

@@ -53,8 +53,11 @@ namespace Designer3DLib.Gizmos3D
                     }
             }
             else
+            {
                 foreach (IGizmo3D localGizmo in _gizmos)
                     OverlayServices.GetHost(localGizmo).RemoveGizmo(localGizmo);
+                _gizmos.Clear();
+            }
         }
         #endregion
     }
