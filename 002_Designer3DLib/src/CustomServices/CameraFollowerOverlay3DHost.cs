@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Media3D;
-using WPFLibrary.Services.ShellService;
 using Designer3DLib.Services;
 using AttachedServicesLib;
 using Designer3DLib.Resources;

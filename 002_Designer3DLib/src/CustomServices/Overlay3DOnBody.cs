@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Media.Media3D;
-using WPFLibrary.Services;
 using Designer3DLib.Services;
 using AttachedServicesLib;
 using System.Physics.RidgedBody.NewtonDynamics;

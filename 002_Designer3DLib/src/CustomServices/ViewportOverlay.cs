@@ -3,11 +3,9 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Media3D;
 using System.Windows.Media;
-using WPFLibrary.Services;
 using WPFLibrary;
 using Designer3DLib.Services;
 using Designer3DLib.DefaultServices;
-using WPFLibrary.Services.ShellService;
 using AttachedServicesLib;
 using System.Physics.RidgedBody.NewtonDynamics;
 
