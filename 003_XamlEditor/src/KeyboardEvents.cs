@@ -132,7 +132,8 @@ namespace XamlEditor
             // There is no guard here, so every key release raises the event and clears the flag.
             isDown = false;
             RaiseEvent(new RoutedEventArgs(e));
-            OnPropertyChanged("Is" + e.Name);
+            // A release changes the key-down property: "WKeyUp" gives "IsWKeyDown".
+            OnPropertyChanged("Is" + e.Name.Replace("KeyUp", "KeyDown"));
         }
 
         private void keyboard_KeyDown(object sender, KeyEventArgs e)

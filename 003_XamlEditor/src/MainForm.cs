@@ -38,6 +38,7 @@ namespace XamlEditor
 		
 		
 		private const string NEWTON_NAMESPACE_URI = "clr-namespace:System.Physics.RidgedBody.NewtonDynamics;assembly=System.Physics.RidgedBody.NewtonDynamics";
+		private const string PRESENTATION_NAMESPACE_URI = "http://schemas.microsoft.com/winfx/2006/xaml/presentation";
 
 		private System.Windows.Forms.ToolStripContainer toolStripContainer1;
 		private System.Windows.Forms.MenuStrip menuStrip1;
@@ -1524,8 +1525,9 @@ namespace XamlEditor
 					newModelVisual3D = _doc.AppendChild(_doc.ImportNode(childModelVisuals[0], true));
 				} else {
 					// With several visuals, a new ModelVisual3D root is created to hold them,
-					// because an XML document can have only one root element.
-					newModelVisual3D = _doc.CreateNode(XmlNodeType.Element, MODEL_VISUAL_3D, "");
+					// because an XML document can have only one root element. It is created in the
+					// default namespace that the copied declarations below give it.
+					newModelVisual3D = _doc.CreateNode(XmlNodeType.Element, MODEL_VISUAL_3D, nsManager.DefaultNamespace);
 					_doc.AppendChild(newModelVisual3D);
 					foreach(XmlNode node in childModelVisuals) {
 						newModelVisual3D.AppendChild(node);
@@ -1632,22 +1634,25 @@ namespace XamlEditor
 					ogreDoc.Load(openFileDialog.FileName);
 					XmlDocument doc = new XmlDocument();
 
-					XmlNode importModel3DGroup = doc.CreateElement("Model3DGroup");
+					// The elements are created in the WPF presentation namespace, which AddNamespaces
+					// declares as the default one on the root; an element outside the declared default
+					// namespace cannot be written.
+					XmlNode importModel3DGroup = doc.CreateElement("Model3DGroup", PRESENTATION_NAMESPACE_URI);
 					doc.AppendChild(importModel3DGroup);
 
 					AddNamespaces(doc);
 					foreach (XmlNode subMesh in ogreDoc.SelectNodes("mesh/submeshes/submesh")) {
-						XmlNode geometryModel3D = doc.CreateElement("GeometryModel3D");
+						XmlNode geometryModel3D = doc.CreateElement("GeometryModel3D", PRESENTATION_NAMESPACE_URI);
 						importModel3DGroup.AppendChild(geometryModel3D);
-						XmlNode mgm1 = doc.CreateElement("GeometryModel3D.Material");
+						XmlNode mgm1 = doc.CreateElement("GeometryModel3D.Material", PRESENTATION_NAMESPACE_URI);
 						geometryModel3D.AppendChild(mgm1);
-                        XmlNode mgm2 = doc.CreateElement("DiffuseMaterial");
+                        XmlNode mgm2 = doc.CreateElement("DiffuseMaterial", PRESENTATION_NAMESPACE_URI);
 						mgm1.AppendChild(mgm2);
 						mgm1 = mgm2;
-                        mgm2 = doc.CreateElement("DiffuseMaterial.Brush");
+                        mgm2 = doc.CreateElement("DiffuseMaterial.Brush", PRESENTATION_NAMESPACE_URI);
 						mgm1.AppendChild(mgm2);
 						mgm1 = mgm2;
-                        mgm2 = doc.CreateElement("SolidColorBrush");
+                        mgm2 = doc.CreateElement("SolidColorBrush", PRESENTATION_NAMESPACE_URI);
 						mgm1.AppendChild(mgm2);
 						mgm1 = mgm2;
 						XmlAttribute attributeColor = doc.CreateAttribute("Color");
@@ -1657,9 +1662,9 @@ namespace XamlEditor
 						attributeColor.Value = "1";
 						mgm1.Attributes.Append(attributeColor);
 
-                        XmlNode geometry3DNode = doc.CreateElement("GeometryModel3D.Geometry");
+                        XmlNode geometry3DNode = doc.CreateElement("GeometryModel3D.Geometry", PRESENTATION_NAMESPACE_URI);
                         geometryModel3D.AppendChild(geometry3DNode);
-						XmlNode meshGeometry3D = doc.CreateElement("MeshGeometry3D");
+						XmlNode meshGeometry3D = doc.CreateElement("MeshGeometry3D", PRESENTATION_NAMESPACE_URI);
                         geometry3DNode.AppendChild(meshGeometry3D);
 
 
@@ -1936,7 +1941,9 @@ namespace XamlEditor
                             {
                                 if (nodeAttribute == null)
                                 {
-                                    nodeAttribute = node.OwnerDocument.CreateAttribute(attribute.Prefix, attribute.LocalName, nsManager.LookupNamespace(attribute.Prefix));
+                                    // An unprefixed attribute has no namespace; the default
+                                    // namespace applies to elements only.
+                                    nodeAttribute = node.OwnerDocument.CreateAttribute(attribute.Prefix, attribute.LocalName, attribute.Prefix != "" ? nsManager.LookupNamespace(attribute.Prefix) : "");
                                     node.Attributes.Append(nodeAttribute);
                                 }
                                 nodeAttribute.Value = attribute.Value;
@@ -2655,10 +2662,10 @@ namespace XamlEditor
             bool updated = false;
         
             XmlNamespaceManager nsManager = _doc.CreateNamespaceManager();
-            // A root Grid is not found through the default namespace, so the document is always
-            // wrapped when this option is applied. The old root is then placed inside Grid >
-            // Viewport3D.
-            XmlNode gridNode = _doc.SelectSingleNode("/Grid", nsManager);
+            // A root Grid is looked for through the "default" prefix, because XPath cannot match
+            // the default namespace without one, so a wrapped document is not wrapped again.
+            // Otherwise the old root is placed inside Grid > Viewport3D.
+            XmlNode gridNode = _doc.SelectSingleNode("/default:Grid", _doc.CreateNamespaceManager("default"));
             if (gridNode == null)
             {
                 updated = true;
@@ -2672,7 +2679,7 @@ namespace XamlEditor
                 _doc.ImportNamespaces(nsManager);
                 XmlDocumentHelper.RemoveNamespaces(docElement);
 
-                XmlNode viewPort = _doc.CreateElement("Viewport3D");
+                XmlNode viewPort = _doc.CreateElement("Viewport3D", nsManager.DefaultNamespace);
                 viewPort.AppendChild(docElement);
 
                 newNode.AppendChild(viewPort);
@@ -2928,7 +2935,7 @@ namespace XamlEditor
                 if (camera != null) {
                     XmlNode transform = camera.SelectSingleNode("default:PerspectiveCamera.Transform", nsManager);
                     if (transform == null) {
-                        transform = _doc.CreateElement("PerspectiveCamera.Transform");
+                        transform = _doc.CreateElement("PerspectiveCamera.Transform", camera.NamespaceURI);
                         camera.AppendChild(transform);
                     }
                     ApplyRotationTransform(transform);
@@ -2939,7 +2946,7 @@ namespace XamlEditor
 			    if (camera != null) {
                     XmlNode transform = camera.SelectSingleNode("default:OrthographicCamera.Transform", nsManager);
                     if (transform == null) {
-                        transform = _doc.CreateElement("OrthographicCamera.Transform");
+                        transform = _doc.CreateElement("OrthographicCamera.Transform", camera.NamespaceURI);
                         camera.AppendChild(transform);
                     }
                     ApplyRotationTransform(transform);
@@ -2958,7 +2965,7 @@ namespace XamlEditor
                 foreach(XmlElement node in modelVisual3D.SelectNodes("default:" + modelVisual3DXamlName, nsManager)) {
                     XmlNode transform = node.SelectSingleNode("default:" + propName, nsManager);
 					if (transform == null) {
-						transform = _doc.CreateElement(propName);
+						transform = _doc.CreateElement(propName, node.NamespaceURI);
 						node.AppendChild(transform);
 					}
 					ApplyRotationTransform(transform);
@@ -2973,25 +2980,26 @@ namespace XamlEditor
 
         private void ApplyRotationTransform(XmlNode transformNode) {
 			// An existing transform is moved into a Transform3DGroup, so the rotation is added
-			// after it rather than replacing it.
+			// after it rather than replacing it. The new elements take the namespace of the
+			// transform property, so they are not written with xmlns="".
 			if (transformNode.ChildNodes.Count > 0) {
                 string transform3DGroupXamlName = "Transform3DGroup";
 				if (transformNode.ChildNodes[0].Name == transform3DGroupXamlName) {
 					transformNode = transformNode.ChildNodes[0];
 				} else {
-					XmlNode group = _doc.CreateElement(transform3DGroupXamlName);
+					XmlNode group = _doc.CreateElement(transform3DGroupXamlName, transformNode.NamespaceURI);
 					XmlDocumentHelper.InsertAsParent(group, transformNode.ChildNodes[0]);
 					transformNode = group;
 				}
 			}
 
             string rotateTransform3DXamlName = "RotateTransform3D";
-            XmlElement rotateTransformNode = _doc.CreateElement(rotateTransform3DXamlName);
+            XmlElement rotateTransformNode = _doc.CreateElement(rotateTransform3DXamlName, transformNode.NamespaceURI);
             string rotationXamlName = rotateTransform3DXamlName + ".Rotation";
-			XmlElement rotateNode = _doc.CreateElement(rotationXamlName);
+			XmlElement rotateNode = _doc.CreateElement(rotationXamlName, transformNode.NamespaceURI);
 			rotateTransformNode.AppendChild(rotateNode);
             string axisAngleRotation3DXamlName = "AxisAngleRotation3D";
-            XmlElement axisAngleRotation3DNode = _doc.CreateElement(axisAngleRotation3DXamlName);
+            XmlElement axisAngleRotation3DNode = _doc.CreateElement(axisAngleRotation3DXamlName, transformNode.NamespaceURI);
 			rotateNode.AppendChild(axisAngleRotation3DNode);
             // The axis and angle come from the project's RotateModel. ToString uses the current
             // culture, which may write a comma as the decimal separator.
@@ -3004,7 +3012,6 @@ namespace XamlEditor
         private void menuFileExport_Click(object sender, EventArgs e)
         {
             using (SaveFileDialog saveFileDialog = new SaveFileDialog()) {
-                saveFileDialog.CheckFileExists = true;
                 saveFileDialog.FileName = _project.OutputName;
                 saveFileDialog.DefaultExt = XAML_EXT;
                 saveFileDialog.Filter = XAML_FILTER + "|" + ALL_FILES_FILTER;

@@ -192,7 +192,7 @@ namespace XamlEditor
             // A new args object is needed because the incoming one is already routing and cannot
             // be raised a second time.
             var rargs = new MouseEventArgs(e.MouseDevice, e.Timestamp);
-            rargs.RoutedEvent = MouseMoveEvent;
+            rargs.RoutedEvent = MoveEvent;
             RaiseEvent(rargs);
             e.Handled = true;
         }
@@ -206,7 +206,7 @@ namespace XamlEditor
             OnPropertyChanged("WheelDelta");
             // The original raw delta goes on the raised args, not the notch count.
             var rargs = new MouseWheelEventArgs(e.MouseDevice, e.Timestamp, e.Delta);
-            rargs.RoutedEvent = MouseWheelEvent;
+            rargs.RoutedEvent = WheelMoveEvent;
             RaiseEvent(rargs);
             e.Handled = true;
         }
@@ -281,8 +281,8 @@ namespace XamlEditor
         }
         public event RoutedEventHandler WheelMoveMove
         {
-            add { AddHandler(MoveEvent, value); }
-            remove { RemoveHandler(MoveEvent, value); }
+            add { AddHandler(WheelMoveEvent, value); }
+            remove { RemoveHandler(WheelMoveEvent, value); }
         }
         #endregion
 

@@ -3,6 +3,12 @@ using System;
 namespace XamlEditor
 {
     /// <summary>
+    /// Declared here so that XamlEditor code binds to this delegate, not to the WPF one of the same
+    /// name.
+    /// </summary>
+    public delegate void SelectionChangedEventHandler(object sender, SelectionChangedEventArgs e);
+
+    /// <summary>
     /// Carries the selected project item. The setter is private, so handlers cannot replace it.
     /// </summary>
     public class SelectionChangedEventArgs : EventArgs

@@ -385,6 +385,9 @@ namespace XamlEditor
 
             // Create source node in destination document
             XmlNode destNode = destDoc.CreateNode(sourceNode.NodeType, sourceNode.Name, nsManager.LookupNamespace(sourceNode.Prefix));
+            // Text, comment and CDATA nodes carry their content in Value; elements have none.
+            if (sourceNode.Value != null)
+                destNode.Value = sourceNode.Value;
 
             // Import target attributes
             if (sourceNode.Attributes != null)
@@ -603,8 +606,9 @@ namespace XamlEditor
         }
 
         /// <summary>
-        /// The manager also lists the built-in prefixes; the empty one and "xmlns" are skipped here
-        /// because the default namespace is written in the step above.
+        /// The manager also lists the built-in prefixes; the empty one is skipped here because the
+        /// default namespace is written in the step above, and "xmlns" and "xml" because XML binds
+        /// them itself.
         /// </summary>
         public static void ImportNamespaces(this XmlDocument destDoc, XmlNamespaceManager nsSourceManager)
         {
@@ -614,8 +618,8 @@ namespace XamlEditor
 
             foreach (string ns in nsSourceManager)
             {
-                // skip default namepsace
-                if (ns != "xmlns" && ns != "")
+                // skip default namepsace and the built-in prefixes
+                if (ns != "xmlns" && ns != "xml" && ns != "")
                 {
                     string attribName = "xmlns" + (ns != "" ? ":" + ns : "");
                     SetAttribute(destDoc.DocumentElement, attribName, nsSourceManager.LookupNamespace(ns), null);
