@@ -494,8 +494,13 @@ namespace Designer3DLib
                     {
                         // A locator marker is drawn only on a leaf visual, so a locator that has
                         // its own geometry under it is not covered.
+                        // The gizmo is tied to the visual it marks, as body and joint gizmos are.
                         if (visual.Children.Count == 0)
-                            overlay3D.AddGizmo(new LocatorGizmo(), new Overlay3DOn3DStrategy(visual));
+                        {
+                            LocatorGizmo locator = new LocatorGizmo();
+                            AttachedServices.SetAttachedObject(locator, visual);
+                            overlay3D.AddGizmo(locator, new Overlay3DOn3DStrategy(visual));
+                        }
                     }
                 }
             }

@@ -23,7 +23,14 @@ namespace System.Physics.RidgedBody.NewtonDynamics
             set { SetValue(DirectionProperty, value); }
         }
 
-        public Point3D PivotPoint { get; set; }
+        public static readonly DependencyProperty PivotPointProperty =
+            DependencyProperty.Register("PivotPoint", typeof(Point3D), typeof(FixedLinearConstraint));
+
+        public Point3D PivotPoint
+        {
+            get { return (Point3D)GetValue(PivotPointProperty); }
+            set { SetValue(PivotPointProperty, value); }
+        }
 
         public double MaxForce { get; set; }
 

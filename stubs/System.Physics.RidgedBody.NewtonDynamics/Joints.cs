@@ -15,18 +15,49 @@ namespace System.Physics.RidgedBody.NewtonDynamics
         public Body ChildBody { get; internal set; }
     }
 
+    /// <summary>
+    /// Pivot and axis are dependency properties, so the designer can name the one it changed.
+    /// </summary>
     public class HingeJoint : Joint
     {
-        public Point3D PivotPoint { get; set; }
+        public static readonly DependencyProperty PivotPointProperty =
+            DependencyProperty.Register("PivotPoint", typeof(Point3D), typeof(HingeJoint));
 
-        public Vector3D Axis { get; set; } = new Vector3D(0, 0, 1);
+        public static readonly DependencyProperty AxisProperty =
+            DependencyProperty.Register("Axis", typeof(Vector3D), typeof(HingeJoint), new PropertyMetadata(new Vector3D(0, 0, 1)));
+
+        public Point3D PivotPoint
+        {
+            get { return (Point3D)GetValue(PivotPointProperty); }
+            set { SetValue(PivotPointProperty, value); }
+        }
+
+        public Vector3D Axis
+        {
+            get { return (Vector3D)GetValue(AxisProperty); }
+            set { SetValue(AxisProperty, value); }
+        }
     }
 
     public class BallSocketJoint : Joint
     {
-        public Point3D PivotPoint { get; set; }
+        public static readonly DependencyProperty PivotPointProperty =
+            DependencyProperty.Register("PivotPoint", typeof(Point3D), typeof(BallSocketJoint));
 
-        public Vector3D Direction { get; set; } = new Vector3D(0, 0, 1);
+        public static readonly DependencyProperty DirectionProperty =
+            DependencyProperty.Register("Direction", typeof(Vector3D), typeof(BallSocketJoint), new PropertyMetadata(new Vector3D(0, 0, 1)));
+
+        public Point3D PivotPoint
+        {
+            get { return (Point3D)GetValue(PivotPointProperty); }
+            set { SetValue(PivotPointProperty, value); }
+        }
+
+        public Vector3D Direction
+        {
+            get { return (Vector3D)GetValue(DirectionProperty); }
+            set { SetValue(DirectionProperty, value); }
+        }
     }
 
     public class SliderJoint : Joint
