@@ -1947,13 +1947,12 @@ namespace XamlEditor
                                     node.Attributes.Append(nodeAttribute);
                                 }
                                 nodeAttribute.Value = attribute.Value;
+                                mergeDocument.EnhancmentMapping[nodeAttribute] = attribute;
                             }
                             else
                             {
                                 if (nodeAttribute != null) node.Attributes.Remove(nodeAttribute);
                             }
-
-                            mergeDocument.EnhancmentMapping[nodeAttribute] = attribute;
                         }
 
                         XmlNode refChild = node.FirstChild;
