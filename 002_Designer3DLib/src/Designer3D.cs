@@ -238,6 +238,7 @@ namespace Designer3DLib
                 {
                     SelectedItem = e.Parameter;
                     ShowInfoBar(e.Parameter != null);
+                    ShowInfoPanel(e.Parameter);
 
                     if (SelectionChanged != null)
                         SelectionChanged(this, EventArgs.Empty);
@@ -624,6 +625,28 @@ namespace Designer3DLib
                     _infoOverlay.BeginStoryboard((Storyboard)_infoOverlay.FindResource("ShowInfoBar"), HandoffBehavior.SnapshotAndReplace);
                 else
                     _infoOverlay.BeginStoryboard((Storyboard)_infoOverlay.FindResource("HideInfoBar"), HandoffBehavior.SnapshotAndReplace);
+            }
+        }
+
+        /// <summary>
+        /// The property grid shows the info panel of the gizmo that stands for the item, if that
+        /// gizmo provides one; otherwise the grid is hidden.
+        /// </summary>
+        private void ShowInfoPanel(object item)
+        {
+            ShowPropertyGrid(false);
+            if (item == null)
+                return;
+            foreach (IGizmo gizmo in (IOverlayHost)GetOverlay("Gizmos3D"))
+            {
+                IPropertyProxy proxy = AttachedServices.GetServiceByKey<IPropertyProxy>("Object", gizmo);
+                IInfoPanel infoPanel = (proxy != null && proxy.Value == item) ? AttachedServices.GetService<IInfoPanel>(gizmo) : null;
+                if (infoPanel != null)
+                {
+                    ((StackPanel)_infoOverlay.PropertyGrid.Content).Children.Add((UIElement)infoPanel);
+                    ShowPropertyGrid(true);
+                    return;
+                }
             }
         }
 
