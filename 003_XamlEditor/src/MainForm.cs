@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.Linq;
 using System.IO;
 using System.Text;
 using System.Windows.Forms;
@@ -1127,7 +1128,7 @@ namespace XamlEditor
 				}
 			} else _user = new ProjectUser();
 
-        	LoadProject(project);
+        	LoadProject(project, doc);
 
 			if (!LoadDocument(source, doc))
             {
@@ -1208,7 +1209,7 @@ namespace XamlEditor
         }
 
 
-        private void LoadProject(Project project)
+        private void LoadProject(Project project, XmlDocument doc)
         {
             _project = project;
             propProperties.SelectedObject = _project;
@@ -1217,9 +1218,9 @@ namespace XamlEditor
             this._project.Modified = true;
             if (_project.RotateModel == null) _project.RotateModel = new ModelRotation();
 
-            if (_doc.DocumentElement != null)
+            if (doc != null && doc.DocumentElement != null)
             {
-                XmlAttribute classAttribue = _doc.DocumentElement.Attributes["x:Class"];
+                XmlAttribute classAttribue = doc.DocumentElement.Attributes["x:Class"];
                 if (classAttribue != null) _project.Class = classAttribue.Value;
             }
         }
@@ -1285,7 +1286,9 @@ namespace XamlEditor
             // be the project folder during the save.
             Environment.CurrentDirectory = Path.GetDirectoryName(filename);
             try {
-
+                // As on load, a project without an input file takes the XAML file next to it with
+                // the same base name, and an empty output name stays empty.
+                if (_project.InputFilename == "") _project.InputFilename = Path.Combine(Path.GetDirectoryName(filename), Path.GetFileNameWithoutExtension(filename)) + XAML_EXT;
                 if (File.Exists(_project.InputFilename)) File.Copy(_project.InputFilename, _project.InputFilename + ".backup", true);
                 File.WriteAllText(_project.InputFilename, edSource.TextContent);
 
@@ -1302,10 +1305,10 @@ namespace XamlEditor
                     // be moved together with its files. The full paths are restored right after
                     // serializing, because the rest of the form expects absolute paths.
                     _project.InputFilename = XamlEditor.IO.Path.GetRelativePath(_project.InputFilename, Path.GetDirectoryName(filename));
-                    _project.OutputName = XamlEditor.IO.Path.GetRelativePath(_project.OutputName, Path.GetDirectoryName(filename));
+                    if (_project.OutputName != "") _project.OutputName = XamlEditor.IO.Path.GetRelativePath(_project.OutputName, Path.GetDirectoryName(filename));
                     xmlSerializer.Serialize(fileStream, _project);
                     _project.InputFilename = Path.GetFullPath(_project.InputFilename);
-                    _project.OutputName = Path.GetFullPath(_project.OutputName);
+                    if (_project.OutputName != "") _project.OutputName = Path.GetFullPath(_project.OutputName);
                 }
 
                 _project.Modified = false;
@@ -1363,14 +1366,12 @@ namespace XamlEditor
                 _inputFileWatcher = null;
             }
 
-            _projectFilename = "";
-            
-            
-            // The previous project's user settings are saved while _user still belongs to it.
-            // _projectFilename is already empty at this point, so SaveUser writes nothing.
+            // The previous project's user settings are saved while _user and _projectFilename
+            // still belong to it.
             SaveUser();
+            _projectFilename = "";
 			LoadDocument(null, null);
-			LoadProject(new Project());
+			LoadProject(new Project(), _doc);
 			_user = new ProjectUser();
 			treeXmlDoc_AfterSelect(null, new TreeViewEventArgs(null));
 
@@ -1628,7 +1629,7 @@ namespace XamlEditor
                 openFileDialog.Filter = "Orge Xml Mesh (*.xml)|*.xml";
 
                 if (openFileDialog.ShowDialog() == DialogResult.OK) {
-					LoadProject(new Project());
+					LoadProject(new Project(), null);
 					XmlDocument ogreDoc = new XmlDocument();
 					ogreDoc.XmlResolver = null;
 					ogreDoc.Load(openFileDialog.FileName);
@@ -1986,7 +1987,8 @@ namespace XamlEditor
                 } else node.ParentNode.RemoveChild(node);
             }
 
-            foreach (XmlNode child in node.ChildNodes)
+            // A copy of the list is walked, because a child's override may remove or replace it.
+            foreach (XmlNode child in node.ChildNodes.Cast<XmlNode>().ToList())
             {
                 ApplyProjectItemNode(mergeDocument, child, nsManager);
             }
@@ -2477,7 +2479,7 @@ namespace XamlEditor
                 Uri uri;
                 if (Uri.TryCreate(attribute.Value, UriKind.RelativeOrAbsolute, out uri)) {
                     if (uri.IsAbsoluteUri) {
-                        string absoluteUri = uri.AbsoluteUri.Replace(Path.AltDirectorySeparatorChar, Path.DirectorySeparatorChar);
+                        string absoluteUri = uri.LocalPath.Replace(Path.AltDirectorySeparatorChar, Path.DirectorySeparatorChar);
                         attribute.Value = XamlEditor.IO.Path.GetRelativePath(absoluteUri, Path.GetDirectoryName(_project.InputFilename), false);
                         updated = true;
                     } else {
@@ -3015,6 +3017,7 @@ namespace XamlEditor
                 saveFileDialog.DefaultExt = XAML_EXT;
                 saveFileDialog.Filter = XAML_FILTER + "|" + ALL_FILES_FILTER;
                 if (saveFileDialog.ShowDialog() != DialogResult.OK) return; else {
+                    UpdateDoc(true);
                     XmlMergeDocument doc = ConvertXml(_doc, true);
                     // The export must not overwrite the input file, because that would replace the
                     // editable source with the merged output.

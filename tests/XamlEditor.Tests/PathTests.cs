@@ -14,6 +14,9 @@ namespace XamlEditor.Tests
             Assert.Equal("car.xaml", XamlEditor.IO.Path.GetRelativePath(dir + s + "car.xaml", dir));
             Assert.Equal("." + s + "car.xaml", XamlEditor.IO.Path.GetRelativePath(dir + s + "car.xaml", dir, true));
             Assert.Equal(".." + s + "shared" + s + "wheel.png", XamlEditor.IO.Path.GetRelativePath(s + "projects" + s + "shared" + s + "wheel.png", dir, false));
+            // The case of the given path is kept, and only a leading folder is cut off.
+            Assert.Equal("Car.xaml", XamlEditor.IO.Path.GetRelativePath(s + "Projects" + s + "Cars" + s + "Car.xaml", dir));
+            Assert.Equal(".." + s + "cars2" + s + "car.xaml", XamlEditor.IO.Path.GetRelativePath(s + "projects" + s + "cars2" + s + "car.xaml", dir));
         }
     }
 }

@@ -6,27 +6,22 @@ namespace XamlEditor.IO
     public static class Path
     {
         /// <summary>
-        /// Comparison is case-insensitive because both paths are lowered, so the result is also
-        /// returned in lower case.
+        /// Comparison is case-insensitive; the result keeps the case of fullPath.
         /// </summary>
         public static string GetRelativePath(string fullPath, string basePath, bool includePoint)
         {
-            fullPath = fullPath.ToLower();
-            basePath = basePath.ToLower();
-
             if (basePath.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString()))
                 basePath = basePath.Substring(0, basePath.Length - 1);
             if (fullPath.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString()))
                 fullPath = fullPath.Substring(0, fullPath.Length - 1);
 
-            // A substring test, not a prefix test. Replace removes every occurrence of basePath,
-            // not only a leading one.
-            if (fullPath.IndexOf(basePath) > -1)
+            // Only a base path that is a leading folder of fullPath is cut off.
+            if (IsLeadingFolder(basePath, fullPath))
             {
-                if (includePoint) return fullPath.Replace(basePath, ".");
+                if (includePoint) return "." + fullPath.Substring(basePath.Length);
                 else
                 {
-                    fullPath = fullPath.Replace(basePath, "");
+                    fullPath = fullPath.Substring(basePath.Length);
                     if (fullPath.StartsWith(System.IO.Path.DirectorySeparatorChar.ToString())) fullPath = fullPath.Remove(0, 1);
                     return fullPath;
                 }
@@ -36,7 +31,7 @@ namespace XamlEditor.IO
                 string levelUp = "";
                 string checkPath = basePath;
                 // Climbs one folder at a time and adds "..\" for each level, until an ancestor is
-                // found inside fullPath. For example, base c:\a\b and full c:\a\x give ..\x.
+                // found leading fullPath. For example, base c:\a\b and full c:\a\x give ..\x.
                 int lastIndex = checkPath.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
                 // The loop stops before index 0, so a path with no common ancestor is returned
                 // unchanged, as an absolute path.
@@ -44,12 +39,12 @@ namespace XamlEditor.IO
                 {
                     checkPath = checkPath.Substring(0, lastIndex);
                     levelUp += ".." + System.IO.Path.DirectorySeparatorChar;
-                    if (fullPath.IndexOf(checkPath) > -1)
+                    if (IsLeadingFolder(checkPath, fullPath))
                     {
-                        if (fullPath == checkPath)
-                            return fullPath.Replace(checkPath, levelUp.Substring(0, levelUp.Length - 1));
+                        if (fullPath.Length == checkPath.Length)
+                            return levelUp.Substring(0, levelUp.Length - 1);
                         else
-                            return fullPath.Replace(checkPath + (fullPath != checkPath ? System.IO.Path.DirectorySeparatorChar.ToString() : ""), levelUp);
+                            return levelUp + fullPath.Substring(checkPath.Length + 1);
                     }
                     else
                         lastIndex = checkPath.LastIndexOf(System.IO.Path.DirectorySeparatorChar, checkPath.Length - 1);
@@ -57,6 +52,12 @@ namespace XamlEditor.IO
 
                 return fullPath;
             }
+        }
+
+        static bool IsLeadingFolder(string folder, string path)
+        {
+            return path.StartsWith(folder, StringComparison.OrdinalIgnoreCase) &&
+                (path.Length == folder.Length || path[folder.Length] == System.IO.Path.DirectorySeparatorChar);
         }
 
         public static string GetRelativePath(string fullPath, string basePath)
