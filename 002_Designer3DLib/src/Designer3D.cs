@@ -640,7 +640,10 @@ namespace Designer3DLib
             foreach (IGizmo gizmo in (IOverlayHost)GetOverlay("Gizmos3D"))
             {
                 IPropertyProxy proxy = AttachedServices.GetServiceByKey<IPropertyProxy>("Object", gizmo);
-                IInfoPanel infoPanel = (proxy != null && proxy.Value == item) ? AttachedServices.GetService<IInfoPanel>(gizmo) : null;
+                // The gizmo is asked itself: through AttachedServices the new panel would take over
+                // the gizmo's services provider and its proxies.
+                IProviderService<IInfoPanel> provider = gizmo as IProviderService<IInfoPanel>;
+                IInfoPanel infoPanel = (provider != null && proxy != null && proxy.Value == item) ? provider.GetService(this) : null;
                 if (infoPanel != null)
                 {
                     ((StackPanel)_infoOverlay.PropertyGrid.Content).Children.Add((UIElement)infoPanel);

@@ -34,6 +34,8 @@ namespace Designer3DLib
         {
             SetValue(ObjectPropertyKey, constraint);
             WPFLibrary.BindingHelper.SetBinding(this, DataContextProperty, ObjectProperty);
+            // The pivot is bound here, as XAML cannot name the nested Point3D converter.
+            _pivotPoint.SetBinding(Vector3DTextBox.VectorProperty, new System.Windows.Data.Binding("PivotPoint") { Mode = System.Windows.Data.BindingMode.TwoWay, Converter = new Vector3DTextBox.PointToVector3DConverter() });
         }
     }
 }

@@ -37,6 +37,8 @@ namespace Designer3DLib
             SetValue(ObjectPropertyKey, joint);
             // DataContext follows Object, so the XAML fields bind to the joint.
             BindingHelper.SetBinding(this, HidgeJointInfoPanel.DataContextProperty, ObjectProperty);
+            // The pivot is bound here, as XAML cannot name the nested Point3D converter.
+            _positon.SetBinding(Vector3DTextBox.VectorProperty, new System.Windows.Data.Binding("PivotPoint") { Mode = System.Windows.Data.BindingMode.TwoWay, Converter = new Vector3DTextBox.PointToVector3DConverter() });
         }
 
 

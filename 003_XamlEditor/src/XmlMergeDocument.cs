@@ -60,15 +60,14 @@ namespace XamlEditor
 		}
 
 		/// <summary>
-		/// Nodes are resolved through their owning document; an unregistered document throws
-		/// KeyNotFoundException.
+		/// Nodes are resolved through their owning document; a node of a document that is no
+		/// override, such as the source document, gives null.
 		/// </summary>
 		public ProjectItem GetProjectItem(XmlNode node)
 		{
-			if (node is XmlDocument)
-				return _projectItemMapping[(XmlDocument)node];
-			else
-				return _projectItemMapping[node.OwnerDocument];
+			ProjectItem projectItem;
+			_projectItemMapping.TryGetValue(node is XmlDocument ? (XmlDocument)node : node.OwnerDocument, out projectItem);
+			return projectItem;
 		}
 
 		public XmlDocument Document

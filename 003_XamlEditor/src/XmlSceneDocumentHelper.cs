@@ -271,7 +271,8 @@ namespace XamlEditor
                         if (node is XmlElement)
                         {
                             XmlNode nodeSrc = mergeDoc.FindSource(node);
-                            if (nodeSrc != null)
+                            // The designer writes its changes into overrides only.
+                            if (nodeSrc != null && mergeDoc.GetProjectItem(nodeSrc) != null)
                             {
                                 // The pattern matches any attribute or element name that ends with
                                 // the property name, so both "Mass" and "Body.Mass" qualify.

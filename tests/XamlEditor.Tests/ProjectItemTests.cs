@@ -49,6 +49,9 @@ namespace XamlEditor.Tests
 
             Assert.Equal("<current Opacity=\"1\" newton:World.Body=\"null\" />", item.XmlText.Trim());
             Assert.True(project.Modified);
+            // A node of the source document has no override, so the designer finds no item to write into.
+            Assert.Same(item, mergeDocument.GetProjectItem(current));
+            Assert.Null(mergeDocument.GetProjectItem(Source.DocumentElement));
         }
     }
 }

@@ -8,7 +8,10 @@ using VisualTreeHelper = System.Windows.Media.VisualTreeHelper;
 
 namespace Designer3DLib.Gizmos3D
 {
-    public abstract partial class DragPlaneGizmo3DBase : CompoundVisual3D, IInteractiveSurface3D, IInteractive3D
+    /// <summary>
+    /// A gizmo, so a drag adds it to the overlay, which refreshes it with the camera.
+    /// </summary>
+    public abstract partial class DragPlaneGizmo3DBase : CompoundVisual3D, IInteractiveSurface3D, IInteractive3D, IGizmo3D
     {
         #region IInteractive3D Members
 
