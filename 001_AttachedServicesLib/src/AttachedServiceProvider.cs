@@ -183,6 +183,13 @@ namespace AttachedServicesLib {
 
     public class ServicesCollection : System.Collections.ObjectModel.ObservableCollection<object>
     {
+        /// <summary>
+        /// Reset carries no old items, so Clear removes them one by one for the provider to detach.
+        /// </summary>
+        protected override void ClearItems()
+        {
+            while (Count > 0) RemoveAt(Count - 1);
+        }
     }
 
     public interface IExServiceProvider : IServiceProvider

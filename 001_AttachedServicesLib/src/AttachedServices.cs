@@ -43,8 +43,7 @@ namespace AttachedServicesLib
         private static readonly object _syncObject;
 
         /// <summary>
-        /// Stays null until LoadResourceDictionary runs. GetServiceInResources reads it without a
-        /// null check, so the resource fallback expects the dictionary to be loaded first.
+        /// Stays null until LoadResourceDictionary runs; until then GetServiceInResources skips it.
         /// </summary>
         private static ResourceDictionary _services;
 
@@ -485,14 +484,14 @@ namespace AttachedServicesLib
 
         public static object LoadXamlFile(Uri source)
         {
-            string path = source.ToString();
+            string path = source.IsAbsoluteUri ? source.LocalPath : source.ToString();
             if (!source.IsAbsoluteUri)
             {
                 // A relative Uri is resolved against the folder of this library's assembly, not
                 // the working directory.
                 path = Path.Combine(Path.GetDirectoryName(typeof(AttachedServices).Assembly.Location), path);
             }
-            using (Stream s = new FileStream(path, FileMode.Open))
+            using (Stream s = new FileStream(path, FileMode.Open, FileAccess.Read))
             {
                 ParserContext context = new ParserContext() { XamlTypeMapper = _defaultXamlTypeMapper, BaseUri = new Uri(path, UriKind.Absolute) };
                 return XamlReader.Load(s, context);
@@ -504,7 +503,7 @@ namespace AttachedServicesLib
             object resource = null;
             
                                     
-            if (_services.Contains(resourceKey))
+            if (_services != null && _services.Contains(resourceKey))
                 resource = _services[resourceKey];
             else if (Application.Current != null)
             {
