@@ -193,8 +193,15 @@ namespace XamlEditor
 					_host.Children.Insert(0, _control);
 				}
 
-				// Only the model's own visuals are added; if the model was neither a UIElement nor
-				// a 3D model and no viewport existed, _viewport is still null here.
+				// A model that is neither a 3D model nor an element holding a viewport leaves no
+				// viewport; it is torn down and reported like a model that fails to load.
+				if (_viewport == null)
+				{
+					UnLoadDocument();
+					throw new InvalidOperationException("The document holds no Viewport3D and no 3D model.");
+				}
+
+				// Only the model's own visuals are added.
 				_viewport.BeginInit();
 				foreach (ModelVisual3D visual in visuals)
 				{
@@ -211,16 +218,16 @@ namespace XamlEditor
 					Viewport3DHelper.Dispose(light.Visual);
 				}
 
-				// A frozen camera cannot be changed, so it is replaced with a perspective camera
-				// before the user's saved camera is applied.
-				if (_viewport.Camera.IsFrozen == true)
+				// A frozen camera cannot be changed and a matrix camera has no position, so either is
+				// replaced with a perspective camera before the user's saved camera is applied.
+				if (_viewport.Camera.IsFrozen == true || !(_viewport.Camera is ProjectionCamera))
 				{
 					_viewport.Camera = new PerspectiveCamera();
 					((PerspectiveCamera)_viewport.Camera).FarPlaneDistance = 200;
 				}
-				((PerspectiveCamera)_viewport.Camera).Position = _user.Camera.Position;
-				((PerspectiveCamera)_viewport.Camera).LookDirection = _user.Camera.LookDirection;
-				((PerspectiveCamera)_viewport.Camera).UpDirection = _user.Camera.UpDirection;
+				((ProjectionCamera)_viewport.Camera).Position = _user.Camera.Position;
+				((ProjectionCamera)_viewport.Camera).LookDirection = _user.Camera.LookDirection;
+				((ProjectionCamera)_viewport.Camera).UpDirection = _user.Camera.UpDirection;
 				// Hooked only after the saved values are applied, so restoring the camera does not
 				// mark the user settings as modified.
 				_viewport.Camera.Changed += new EventHandler(_viewport_Camera_Changed);
@@ -447,10 +454,11 @@ namespace XamlEditor
 			}
 			else
 			{
-				// Only direct visual children are checked, not deeper descendants.
+				// The visual children are searched depth first, so a viewport nested in panels is
+				// found too.
 				for (int i = 0, l = VisualTreeHelper.GetChildrenCount(element); i < l; ++i)
 				{
-					Viewport3D result = VisualTreeHelper.GetChild(element, i) as Viewport3D;
+					Viewport3D result = GetViewport(VisualTreeHelper.GetChild(element, i));
 					if (result != null) return result;
 				}
 			}
@@ -633,6 +641,13 @@ namespace XamlEditor
 			}
 			else
 			{
+				// A missing source is created in the loaded control, which must then be a Grid,
+				// such as the one Wrap In Control makes; a plain 3D model has no control at all.
+				if ((_keyboardEvents == null || _mouseEvents == null) && !(_control is Grid))
+				{
+					if (sender != null) MessageBox.Show("Can only route the input devices into a scene whose root is a \"Grid\".");
+					return;
+				}
 				if (_keyboardEvents == null)
 				{
 					// A missing source is only expected when LoadDocument found none in the loaded

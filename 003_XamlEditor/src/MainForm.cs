@@ -5,6 +5,7 @@ using System.Collections.Specialized;
 using System.Linq;
 using System.IO;
 using System.Text;
+using System.Globalization;
 using System.Windows.Forms;
 using System.Xml;
 using System.Xml.Serialization;
@@ -1057,7 +1058,7 @@ namespace XamlEditor
             Project project;
             if (Path.GetExtension(filename).Equals(XAML_PROJECT_EXT, StringComparison.OrdinalIgnoreCase)) {
                 if (filename != null && File.Exists(filename)) {
-                    using (FileStream fileStream = new FileStream(filename, FileMode.Open)) {
+                    using (FileStream fileStream = new FileStream(filename, FileMode.Open, FileAccess.Read)) {
                         XmlSerializer xmlSerializer = new XmlSerializer(typeof(Project));
                         project = (Project)xmlSerializer.Deserialize(fileStream);
                     }
@@ -1114,7 +1115,7 @@ namespace XamlEditor
             }
 
             if (filename != null && File.Exists(ProjectUserFilename)) {
-				using (FileStream fileStream = new FileStream(ProjectUserFilename, FileMode.Open)) {
+				using (FileStream fileStream = new FileStream(ProjectUserFilename, FileMode.Open, FileAccess.Read)) {
 					XmlSerializer xmlSerializer = new XmlSerializer(typeof(ProjectUser));
 					_user = (ProjectUser)xmlSerializer.Deserialize(fileStream);
 
@@ -1197,7 +1198,7 @@ namespace XamlEditor
         {
             if (File.Exists(_project.InputFilename))
 		    {
-                using (Stream fileStream = new FileStream(_project.InputFilename, FileMode.Open)) {
+                using (Stream fileStream = new FileStream(_project.InputFilename, FileMode.Open, FileAccess.Read)) {
                     XmlDocument doc = new XmlDocument();
                     doc.XmlResolver = null;
                     doc.Load(fileStream);
@@ -1276,7 +1277,7 @@ namespace XamlEditor
 			return true;
 		}
 
-		private void Save(string filename) {
+		private bool Save(string filename) {
             // The watcher is paused while this method writes the input file, so our own write is
             // not picked up as an outside change and reloaded. The finally block always turns it
             // back on.
@@ -1319,10 +1320,12 @@ namespace XamlEditor
                 SetLastOpenedFile(filename);
 
                 RebuildFileWatcher();
+                return true;
             }
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message);
+                return false;
             } finally {
                 if (_inputFileWatcher != null) _inputFileWatcher.EnableRaisingEvents = true;
             }
@@ -1678,7 +1681,7 @@ namespace XamlEditor
 						}
 						
 						// remove last ','
-						triangleIndices.Remove(triangleIndices.Length - 1, 1);
+						if (triangleIndices.Length > 0) triangleIndices.Remove(triangleIndices.Length - 1, 1);
 						
 						XmlAttribute attribute = doc.CreateAttribute("TriangleIndices");
 						attribute.Value = triangleIndices.ToString();
@@ -2208,6 +2211,7 @@ namespace XamlEditor
 				ProjectItem projectItem = _project.ProjectItems.Find(path);
 				if (projectItem != null) {
 					_project.ProjectItems.Remove(projectItem);
+					_project.Modified = true;
 				    treeXmlDoc_AfterSelect(null, new TreeViewEventArgs(treeXmlDoc.SelectedNode));
 					UpdateTreeNodeColor(treeXmlDoc.SelectedNode);
 	            }
@@ -2361,16 +2365,14 @@ namespace XamlEditor
                 {
                     saveFileDialog.Filter = XAML_PROJECT_FILTER;
                     saveFileDialog.FileName = _projectFilename;
-                    if (saveFileDialog.ShowDialog() == DialogResult.OK)
+                    if (saveFileDialog.ShowDialog() == DialogResult.OK && Save(saveFileDialog.FileName))
                     {
-                        Save(saveFileDialog.FileName);
                         _confirmConvert = false;
                         return true;
                     }
                 }
-            } else
+            } else if (Save(_projectFilename))
             {
-                Save(_projectFilename);
                 _confirmConvert = false;
                 return true;
             }
@@ -2516,7 +2518,7 @@ namespace XamlEditor
         private void menuDynamicsXmlAddBodyNode_Click(object sender, EventArgs e)
         {
             menuDynamicsXmlAddNewtonNamespace_Click(null, null);
-            if (SelectedXmlNode.LocalName != MODEL_VISUAL_3D) {
+            if (SelectedXmlNode == null || SelectedXmlNode.LocalName != MODEL_VISUAL_3D) {
                 MessageBox.Show(string.Format("Can only add a Body to a \"{0}\" node.", MODEL_VISUAL_3D));
                 return;
             }
@@ -2563,7 +2565,7 @@ namespace XamlEditor
         private void menuDynamicsXmlAddSliderJoint_Click(object sender, EventArgs e)
         {
             menuDynamicsXmlAddNewtonNamespace_Click(null, null);
-            if (SelectedXmlNode.LocalName != MODEL_VISUAL_3D)
+            if (SelectedXmlNode == null || SelectedXmlNode.LocalName != MODEL_VISUAL_3D)
             {
                 MessageBox.Show(string.Format("Can only add a Joint to a \"{0}\" node.", MODEL_VISUAL_3D));
                 return;
@@ -2596,7 +2598,7 @@ namespace XamlEditor
         private void menuDynamicsXmlAddHindgeJoint_Click(object sender, EventArgs e)
         {
             menuDynamicsXmlAddNewtonNamespace_Click(null, null);
-            if (SelectedXmlNode.LocalName != MODEL_VISUAL_3D)
+            if (SelectedXmlNode == null || SelectedXmlNode.LocalName != MODEL_VISUAL_3D)
             {
                 MessageBox.Show(string.Format("Can only add a Joint to a \"{0}\" node.", MODEL_VISUAL_3D));
                 return;
@@ -2627,7 +2629,7 @@ namespace XamlEditor
         private void menuDynamicsXmlAddBallSocketJoint_Click(object sender, EventArgs e)
         {
             menuDynamicsXmlAddNewtonNamespace_Click(null, null);
-            if (SelectedXmlNode.LocalName != MODEL_VISUAL_3D)
+            if (SelectedXmlNode == null || SelectedXmlNode.LocalName != MODEL_VISUAL_3D)
             {
                 MessageBox.Show(string.Format("Can only add a Joint to a \"{0}\" node.", MODEL_VISUAL_3D));
                 return;
@@ -2718,7 +2720,7 @@ namespace XamlEditor
         private void menuDynamicsXmlAddNullBody_Click(object sender, EventArgs e)
         {
             menuDynamicsXmlAddNewtonNamespace_Click(null, null);
-            if (SelectedXmlNode.LocalName != MODEL_VISUAL_3D)
+            if (SelectedXmlNode == null || SelectedXmlNode.LocalName != MODEL_VISUAL_3D)
             {
                 MessageBox.Show(string.Format("Can only add a Body to a \"{0}\" node.", MODEL_VISUAL_3D));
                 return;
@@ -2747,7 +2749,7 @@ namespace XamlEditor
         private void menuDynamicsXmlUserJoint_AddUserJoint_Click(object sender, EventArgs e)
         {
             menuDynamicsXmlAddNewtonNamespace_Click(null, null);
-            if (SelectedXmlNode.LocalName != MODEL_VISUAL_3D)
+            if (SelectedXmlNode == null || SelectedXmlNode.LocalName != MODEL_VISUAL_3D)
             {
                 MessageBox.Show(string.Format("Can only add a Joint to a \"{0}\" node.", MODEL_VISUAL_3D));
                 return;
@@ -2781,7 +2783,7 @@ namespace XamlEditor
         /// </summary>
         private void AddUserConstraint(Type constraintType, bool retrying)
         {
-            if (SelectedXmlNode.LocalName != MODEL_VISUAL_3D)
+            if (SelectedXmlNode == null || SelectedXmlNode.LocalName != MODEL_VISUAL_3D)
             {
                 MessageBox.Show(string.Format("Can only add a Joint to a \"{0}\" node.", MODEL_VISUAL_3D));
                 return;
@@ -3002,10 +3004,10 @@ namespace XamlEditor
             string axisAngleRotation3DXamlName = "AxisAngleRotation3D";
             XmlElement axisAngleRotation3DNode = _doc.CreateElement(axisAngleRotation3DXamlName, transformNode.NamespaceURI);
 			rotateNode.AppendChild(axisAngleRotation3DNode);
-            // The axis and angle come from the project's RotateModel. ToString uses the current
-            // culture, which may write a comma as the decimal separator.
-            axisAngleRotation3DNode.AddAttribute("Axis").Value = _project.RotateModel.Axis.ToString();
-			axisAngleRotation3DNode.AddAttribute("Angle").Value = _project.RotateModel.Angle.ToString();
+            // The axis and angle come from the project's RotateModel, written in the invariant
+            // culture that XAML reads.
+            axisAngleRotation3DNode.AddAttribute("Axis").Value = _project.RotateModel.Axis.ToString(CultureInfo.InvariantCulture);
+			axisAngleRotation3DNode.AddAttribute("Angle").Value = _project.RotateModel.Angle.ToString(CultureInfo.InvariantCulture);
 
 			transformNode.AppendChild(rotateTransformNode);
 		}

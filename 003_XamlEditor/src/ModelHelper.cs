@@ -10,7 +10,7 @@ namespace XamlEditor
 		{
 			// FileMode.Open throws if the file is missing; the stream is closed once parsing
 			// returns.
-			using (System.IO.Stream stream = new System.IO.FileStream(filename, System.IO.FileMode.Open))
+			using (System.IO.Stream stream = new System.IO.FileStream(filename, System.IO.FileMode.Open, System.IO.FileAccess.Read))
 			{
 				return LoadModel(stream, filename);
 			}

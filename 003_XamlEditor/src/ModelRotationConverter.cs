@@ -68,7 +68,8 @@ namespace XamlEditor
             {
                 ModelRotation rotation = (ModelRotation)value;
 
-                return (rotation != null ? rotation.Axis + " : " + rotation.Angle : "");
+                // The axis is written in the invariant culture, the one Point3D parses it back in.
+                return (rotation != null ? rotation.Axis.ToString(CultureInfo.InvariantCulture) + " : " + rotation.Angle : "");
             }
             return base.ConvertTo(context, culture, value, destinationType);
         }

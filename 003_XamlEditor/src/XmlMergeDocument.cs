@@ -42,14 +42,14 @@ namespace XamlEditor
 			ProjectItem projectItem = GetProjectItem(enhancmentDoc);
 			string enhancmentDocText = XmlDocumentHelper.GetNodeAsText(enhancmentDoc, false, false);
 			// The root must have a first child. The start index is moved back by one to include
-			// that child's "<".
+			// that child's "<", and the text runs up to "</xml>".
 			int indexOfFirstXaml = enhancmentDocText.IndexOf(enhancmentDoc.DocumentElement.FirstChild.Name);
 			if (indexOfFirstXaml >= 0)
 			{
 				int indexOfXmlCloseTag = enhancmentDocText.IndexOf("</xml>");
 				if (indexOfXmlCloseTag >= 0)
 				{
-					enhancmentDocText = enhancmentDocText.Substring(indexOfFirstXaml - 1, indexOfXmlCloseTag - indexOfFirstXaml);
+					enhancmentDocText = enhancmentDocText.Substring(indexOfFirstXaml - 1, indexOfXmlCloseTag - indexOfFirstXaml + 1);
 					projectItem.XmlText = enhancmentDocText;
 					projectItem.Project.Modified = true;
 					return;

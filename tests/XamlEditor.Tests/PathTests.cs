@@ -18,5 +18,12 @@ namespace XamlEditor.Tests
             Assert.Equal("Car.xaml", XamlEditor.IO.Path.GetRelativePath(s + "Projects" + s + "Cars" + s + "Car.xaml", dir));
             Assert.Equal(".." + s + "cars2" + s + "car.xaml", XamlEditor.IO.Path.GetRelativePath(s + "projects" + s + "cars2" + s + "car.xaml", dir));
         }
+
+        [Fact]
+        public void GetTempName_MarksTheExtension()
+        {
+            Assert.Equal("scene.~xaml", XamlEditor.IO.Path.GetTempName("scene.xaml"));
+            Assert.Equal("scene.~", XamlEditor.IO.Path.GetTempName("scene"));
+        }
     }
 }

@@ -47,7 +47,8 @@ namespace XamlEditor.Tests
             mergeDocument.ProjectItemMapping[doc] = item;
             mergeDocument.UpdateProjectItem(doc);
 
-            Assert.Equal("<current Opacity=\"1\" newton:World.Body=\"null\" />", item.XmlText.Trim());
+            // The text runs from the override's first element up to the closing </xml>.
+            Assert.Equal("<current Opacity=\"1\" newton:World.Body=\"null\" />" + System.Environment.NewLine, item.XmlText);
             Assert.True(project.Modified);
             // A node of the source document has no override, so the designer finds no item to write into.
             Assert.Same(item, mergeDocument.GetProjectItem(current));

@@ -77,9 +77,9 @@ namespace XamlEditor.IO
 
         public static string GetTempName(string filename)
         {
-            // Inserts "~" after the dot of the extension: "scene.xaml" becomes "scene.~xaml". A
-            // file name with no extension throws here, because there is no index 1 to insert at.
-            string ext = System.IO.Path.GetExtension(filename).Insert(1, "~");
+            // Puts "~" at the front of the extension: "scene.xaml" becomes "scene.~xaml", and
+            // "scene" becomes "scene.~".
+            string ext = "~" + System.IO.Path.GetExtension(filename).TrimStart('.');
             return System.IO.Path.ChangeExtension(filename, ext);
         }
     }
