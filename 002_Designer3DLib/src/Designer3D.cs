@@ -304,7 +304,9 @@ namespace Designer3DLib
             _overlay.Measure(availableSize);
             _overlayHost.Measure(availableSize);
 
-            return availableSize;
+            // Takes all the room it is given; where the room is unbounded, the overlays' own size.
+            return new Size(double.IsInfinity(availableSize.Width) ? _overlayHost.DesiredSize.Width : availableSize.Width,
+                            double.IsInfinity(availableSize.Height) ? _overlayHost.DesiredSize.Height : availableSize.Height);
         }
 
         protected override Visual GetVisualChild(int index)
@@ -479,9 +481,9 @@ namespace Designer3DLib
             if ((gizmoTypes & DesignerGizmos.Names) > 0)
             {
                 // The name gizmo casts the item to Visual3D, so a named 2D visual reached through
-                // ShowGizmos would throw here.
+                // ShowGizmos gets none.
                 string name = GetItemName(item);
-                if (name != null)
+                if (name != null && item is Visual3D)
                     overlay.AddGizmo(new NameOverlayGizmo((Visual3D) item), new Overlay2DOnVisual3DStrategy((Visual3D) item));
             }
 
@@ -700,13 +702,15 @@ namespace Designer3DLib
         {
             Storyboard story = (Storyboard) _infoOverlay.FindResource("RemoveIcon");
 
-            // A new Completed handler is attached on every call to the shared storyboard resource,
-            // so each later completion also tries to remove every image that was faded out before;
-            // removing an image that is already gone does nothing.
-            story.Completed += delegate(object sender, EventArgs e)
+            // A new Completed handler is attached on every call to the shared storyboard resource;
+            // it takes itself off again when it runs, so handlers and images do not pile up.
+            EventHandler completed = null;
+            completed = delegate(object sender, EventArgs e)
                                 {
+                                    story.Completed -= completed;
                                     _infoOverlay.IconsPanel.Children.Remove(image);
                                 };
+            story.Completed += completed;
 
             story.Begin(image);
         }
@@ -761,7 +765,7 @@ namespace Designer3DLib
             while (name == null && obj is Visual3D)
             {
                 obj = VisualTreeHelper.GetParent(obj);
-                name = GetItemName(obj);
+                name = obj != null ? GetItemName(obj) : null;
             }
 
             return name;

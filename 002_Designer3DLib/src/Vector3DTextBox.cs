@@ -66,15 +66,16 @@ namespace Designer3DLib
 
 			b._changing = true;
 
-			// Shown with 4 decimals in the current culture, e.g. 1.234567 shows as 1.2346. The
-			// decimal cast throws OverflowException for NaN, infinity or values outside decimal's
-			// range.
+			// Shown with 4 decimals in the current culture, e.g. 1.234567 shows as 1.2346; NaN and
+			// infinity are shown as they are.
 			if (b._xTextBox != null)
-				b._xTextBox.Text = Math.Round((decimal)value.X, 4).ToString();
+				b._xTextBox.Text = Math.Round(value.X, 4).ToString();
 			if (b._yTextBox != null)
-				b._yTextBox.Text = Math.Round((decimal)value.Y, 4).ToString();
+				b._yTextBox.Text = Math.Round(value.Y, 4).ToString();
 			if (b._zTextBox != null)
-				b._zTextBox.Text = Math.Round((decimal)value.Z, 4).ToString();
+				b._zTextBox.Text = Math.Round(value.Z, 4).ToString();
+			// Text follows the new Vector too, without taking the place of a binding on it.
+			b.SetCurrentValue(TextProperty, value.ToString());
 
 			b._changing = false;
 		}
@@ -92,9 +93,13 @@ namespace Designer3DLib
 			if (b._changing)
 				return;
 
+			// Parsed before the guard is set, so text that does not parse leaves the guard clear.
+			var vector = Vector3D.Parse(value);
 			b._changing = true;
-			b.Vector = Vector3D.Parse(value);
+			b.Vector = vector;
 			b._changing = false;
+			// The fields are brought to the parsed value, as for any other Vector change.
+			OnVectorPropertyChanged(b, new DependencyPropertyChangedEventArgs(VectorProperty, b.Vector, b.Vector));
 		}
 
 		#region Properties

@@ -227,6 +227,8 @@ namespace Designer3DLib.CustomServices
 				// Makes sure the template parts exist before the private viewport's camera is
 				// assigned.
 				ApplyTemplate();
+				// The camera tied to the previous viewport is let go before a new one is tied.
+				if (currentViewport != null) attachment.ClearAttachedCamera(_PART_Viewport3D.Camera);
 				_PART_Viewport3D.Camera = attachment.GetAttachedCamera(newViewport.Camera);
 			}
 			else attachment.ClearAttachedCamera(_PART_Viewport3D.Camera);

@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Media;
 using AttachedServicesLib;
 using Designer3DLib.Resources;
 using Designer3DLib.Services;
@@ -237,21 +238,23 @@ namespace Designer3DLib.CustomServices
 
         /// <summary>
         /// Builds the element's rectangle in Left/Top terms from the proposed offsets and its
-        /// RenderSize, for comparison with DragBounds.
+        /// RenderSize, for comparison with DragBounds; Right and Bottom count from the canvas's
+        /// own size.
         /// </summary>
         private Rect CalculateDragElementRect(UIElement element, double newHorizOffset, double newVertOffset)
         {
             Size size = element.RenderSize;
+            Size canvasSize = ((UIElement)VisualTreeHelper.GetParent(element)).RenderSize;
             double x;
             if (_modifyLeftOffset)
                 x = newHorizOffset;
             else
-                x = element.RenderSize.Width - newHorizOffset - size.Width;
+                x = canvasSize.Width - newHorizOffset - size.Width;
             double y;
             if (_modifyTopOffset)
                 y = newVertOffset;
             else
-                y = element.RenderSize.Height - newVertOffset - size.Height;
+                y = canvasSize.Height - newVertOffset - size.Height;
             Point topLeft = new Point(x, y);
 
             return new Rect(topLeft, size);

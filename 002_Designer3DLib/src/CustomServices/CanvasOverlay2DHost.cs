@@ -298,7 +298,6 @@ namespace Designer3DLib.CustomServices
             _dragDropProvider = AttachedServices.GetServiceByKey<IDragDropBehaviour>(e.Parameter, this);
 			if (_dragDropProvider != null)
 			{
-				_dragDropProvider.Drop += new EventHandler<DragDropEventArgs>(IDragDropBehaviour_Drop);
 				IInputElement mouseItem = Mouse.DirectlyOver;
 				UIElement item = FindCanvasChild((System.Windows.DependencyObject)mouseItem);
 				IGizmo gizmo = item as IGizmo;
@@ -309,7 +308,7 @@ namespace Designer3DLib.CustomServices
 						// Capture must succeed before the provider starts; if DragStart refuses,
 						// the capture is released again.
 						e.Handled = ((UIElement)e.OriginalSource).CaptureMouse();
-						if (!e.Handled) return;
+						if (!e.Handled) { _dragDropProvider = null; return; }
 
                         Point mousePosition = Mouse.GetPosition(this);
 
@@ -317,6 +316,9 @@ namespace Designer3DLib.CustomServices
 
 						if (e.Handled)
 						{
+							// Drop is listened to only for a drag that started, so a refused start
+							// leaves no handler behind.
+							_dragDropProvider.Drop += new EventHandler<DragDropEventArgs>(IDragDropBehaviour_Drop);
                             // Only a gizmo that is still under layout control is split out of it.
                             if (OverlayServices.GetIsLayoutStratergyEnabled(item))
 						    {

@@ -151,17 +151,30 @@ namespace Designer3DLib.CustomServices
 					viewport = contactPoint != null ? contactPoint.Visual.GetViewport() : null;
 				Viewport = viewport;
 
-				// While StartPosition is still null, this point takes no axis locks, and a miss on
-				// the surface throws instead of falling back.
-				StartPosition = CreatePositionProvider(viewportPoint);
-				// Makes the first DragMove see a PreviousPosition.
-				CurrentPosition = StartPosition;
-				// The effector is searched on the surface, then the object, then this. It is kept
-				// only if it supports the object and its Init succeeds.
-				var effector = AttachedServices.GetService<IDragOperation3DEffector>(true, _dragSurface, objectDragged, this);
-				result = effector.IsSupported(objectDragged) && effector.Init(objectDragged, this);
-				if (result)
-					_effector = effector;
+				// StartPosition is cleared first, so this point takes no axis locks from an earlier
+				// drag, and a miss on the surface throws instead of falling back.
+				StartPosition = null;
+				// A throw here, from a miss or from a missing effector, still removes the gizmo
+				// and clears the surface before it is passed on.
+				try
+				{
+					StartPosition = CreatePositionProvider(viewportPoint);
+					// Makes the first DragMove see a PreviousPosition.
+					CurrentPosition = StartPosition;
+					// The effector is searched on the surface, then the object, then this. It is
+					// kept only if it supports the object and its Init succeeds.
+					var effector = AttachedServices.GetService<IDragOperation3DEffector>(true, _dragSurface, objectDragged, this);
+					result = effector.IsSupported(objectDragged) && effector.Init(objectDragged, this);
+					if (result)
+						_effector = effector;
+				}
+				catch
+				{
+					if (gizmo3D != null)
+						gizmo3D.GetHost().RemoveGizmo(gizmo3D);
+					Clear();
+					throw;
+				}
 			}
 
 			// Clearing _effector on failure keeps DragMove from updating a half-started effector.

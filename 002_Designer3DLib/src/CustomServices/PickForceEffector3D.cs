@@ -85,8 +85,9 @@ namespace Designer3DLib.CustomServices
             _lastBodyAttachedPosition = new PointProvider3D(body.Visual, operation.StartPosition.GetLocalPosition(body.Visual));
             _localAttachment = invBodyMatrix.Transform(operation.StartPosition.WorldPosition);
             GeometryContactPoint3D contactPoint = operation.ContactPoint as GeometryContactPoint3D;
-            // No normal is tracked when the contact is not on geometry, so NormalVector stays
+            // No normal is tracked when the contact is not on geometry, so NormalVector is
             // null.
+            _normalVector = null;
             if(contactPoint != null)
                 _normalVector = new VectorProvider3D(contactPoint.Visual, contactPoint.GetVisualNormal());
             _autoPause = body.AutoPause;

@@ -77,10 +77,10 @@ namespace Designer3DLib.CustomServices
 		protected virtual void SetViewport(Viewport3D currentViewport, Viewport3D newViewport)
 		{
 			// The Rendering handler is added and removed as the viewport is set and cleared;
-			// setting one viewport over another adds a second handler.
+			// setting one viewport over another keeps the one handler.
 			if (newViewport == null)
 				CompositionTarget.Rendering -= CompositionTarget_Rendering;
-			else
+			else if (currentViewport == null)
 				CompositionTarget.Rendering += CompositionTarget_Rendering;
 			if (currentViewport != null)
 				currentViewport.ClearValue(OverlayServices.OverlayProperty);

@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Windows;
 using System.Windows.Media;
+using System.Windows.Media.Media3D;
 using AttachedServicesLib;
 
 namespace Designer3DLib.CustomServices
@@ -16,13 +17,13 @@ namespace Designer3DLib.CustomServices
         }
 
         /// <summary>
-        /// Yields at most one object, the direct visual parent; it yields nothing for a
-        /// non-DependencyObject or a root.
+        /// Yields at most one object, the direct visual parent; it yields nothing for an object
+        /// that is not a 2D or 3D visual, or for a root.
         /// </summary>
         public IEnumerable GetObjects(object obj)
         {
             DependencyObject dependencyObject = obj as DependencyObject;
-            if (dependencyObject == null) yield break;
+            if (!(dependencyObject is Visual) && !(dependencyObject is Visual3D)) yield break;
             DependencyObject parent = VisualTreeHelper.GetParent(dependencyObject);
             if (parent == null) yield break;
             yield return parent;
