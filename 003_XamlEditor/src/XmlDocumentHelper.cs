@@ -214,7 +214,7 @@ namespace XamlEditor
         {
             XmlNode elemNode = GetFirstElement(node, namePattern);
             if (elemNode != null)
-                return elemNode.Value;
+                return elemNode.InnerText;
             else
                 return defaultValue;
         }
@@ -235,11 +235,11 @@ namespace XamlEditor
                 try
                 {
                     // convert attribute to specified type T
-                    return Convert<T>(elemNode.Value);
+                    return Convert<T>(elemNode.InnerText);
                 }
                 catch (Exception ex)
                 {
-                    throw new XmlException(string.Format(ConversionErrorMessage, "Element", namePattern, elemNode.Value, typeof(T).FullName), ex);
+                    throw new XmlException(string.Format(ConversionErrorMessage, "Element", namePattern, elemNode.InnerText, typeof(T).FullName), ex);
                 }
             }
             return defaultValue;
@@ -291,7 +291,7 @@ namespace XamlEditor
                 if (elementNode == null)
                     elementNode = node.AppendChild(node.OwnerDocument.CreateElement(name));
 
-                elementNode.Value = value.ToString();
+                elementNode.InnerText = value.ToString();
                 return true;
             }
             else if (elementNode != null)
@@ -315,7 +315,7 @@ namespace XamlEditor
             if (elementNode != null)
             {
                 if (!ingoreDefaultValue)
-                    elementNode.Value = value.ToString();
+                    elementNode.InnerText = value.ToString();
                 else
                     elementNode.ParentNode.RemoveChild(elementNode);
 
@@ -614,7 +614,7 @@ namespace XamlEditor
         {
             // set default namespace (xmlns=)
             if (nsSourceManager.DefaultNamespace != "")
-                SetAttribute(destDoc.DocumentElement, "xmlns", nsSourceManager.DefaultNamespace, null);
+                destDoc.DocumentElement.SetAttribute("xmlns", nsSourceManager.DefaultNamespace);
 
             foreach (string ns in nsSourceManager)
             {
@@ -622,7 +622,7 @@ namespace XamlEditor
                 if (ns != "xmlns" && ns != "xml" && ns != "")
                 {
                     string attribName = "xmlns" + (ns != "" ? ":" + ns : "");
-                    SetAttribute(destDoc.DocumentElement, attribName, nsSourceManager.LookupNamespace(ns), null);
+                    destDoc.DocumentElement.SetAttribute(attribName, nsSourceManager.LookupNamespace(ns));
                 }
             }
         }
@@ -684,12 +684,12 @@ namespace XamlEditor
         }
 
         /// <summary>
-        /// The same reference, including both null, counts as default. Otherwise the text forms are
+        /// A null value, or the same reference, counts as default. Otherwise the text forms are
         /// compared, so 0.0 and 0 match as "0".
         /// </summary>
         private static bool IsDefaultValue(object value, object defaultValue)
         {
-            if (object.ReferenceEquals(value, defaultValue))
+            if (value == null || object.ReferenceEquals(value, defaultValue))
                 return true;
             else if (defaultValue == null)
                 return false;

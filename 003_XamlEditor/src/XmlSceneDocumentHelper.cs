@@ -344,6 +344,7 @@ namespace XamlEditor
             // "p:Mass"'s owner form, "p:Body.Mass". When no prefix is mapped, "default" is used.
             string propertyXamlName = GetTypeXamlName(nsManager, property.OwnerType, "default") + "." + property.Name;
             string typePrefix = GetPrefixFromType(nsManager, property.PropertyType);
+            string ownerNamespace = nsManager.LookupNamespace(GetPrefixFromType(nsManager, property.OwnerType) ?? "default");
 
             if (value.GetType().IsPrimitive || value is String)
             {
@@ -354,7 +355,7 @@ namespace XamlEditor
                 if (theAttribute == null)
                 {
                     if (shortcutString)
-                        theAttribute = XmlDocumentHelper.AddAttribute(node, propertyXamlName, nsManager.LookupNamespace(typePrefix), value.ToString());
+                        theAttribute = XmlDocumentHelper.AddAttribute(node, propertyXamlName, ownerNamespace, value.ToString());
                     else
                         theAttribute = XmlDocumentHelper.AddAttribute(node, property.Name, value.ToString());
                 }
@@ -366,12 +367,12 @@ namespace XamlEditor
             else
             {
                 XmlNode xmlNode;
-                // The "//" path searches the whole document rather than only below rootNode.
-                String xpath = "//" + propertyXamlName; 
+                // The "./" path searches only the children of rootNode, where the element is added.
+                String xpath = "./" + propertyXamlName; 
                 xmlNode = node.SelectSingleNode(xpath, nsManager);
                 if (xmlNode == null)
                 {
-                    xmlNode = node.AppendChild(node.OwnerDocument.CreateElement(propertyXamlName, nsManager.LookupNamespace(typePrefix)));
+                    xmlNode = node.AppendChild(node.OwnerDocument.CreateElement(propertyXamlName, ownerNamespace));
                 }
 
                 // A property element that already has a child throws, so this call never replaces
@@ -427,9 +428,9 @@ namespace XamlEditor
         {
             foreach (string prefix in nsManager)
             {
-                // A substring match, so the namespace "A.B" also matches a mapping for "A.BC". The
-                // first prefix found wins.
-                if (nsManager.LookupNamespace(prefix).Contains("clr-namespace:" + type.Namespace)) return prefix;
+                // The whole CLR namespace must match, so "A.B" does not match a mapping for "A.BC".
+                // The first prefix found wins.
+                if (CreateNamespaceMapEntry(prefix, nsManager.LookupNamespace(prefix)).ClrNamespace == type.Namespace) return prefix;
             }
             return null;
         }

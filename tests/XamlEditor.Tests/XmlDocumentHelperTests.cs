@@ -98,5 +98,40 @@ namespace XamlEditor.Tests
             Assert.Same(source.DocumentElement.FirstChild, mapping[doc.DocumentElement.FirstChild]);
             Assert.Same(source.DocumentElement.FirstChild.FirstChild, mapping[doc.DocumentElement.FirstChild.FirstChild]);
         }
+
+        [Fact]
+        public void ElementValues_AreTheElementText()
+        {
+            XmlDocument doc = Load("<a><b>1</b></a>");
+            XmlNode root = doc.DocumentElement;
+
+            Assert.Equal("1", XmlDocumentHelper.GetElementValue(root, "^b$", null));
+            Assert.Equal(1, XmlDocumentHelper.GetElementValue<int>(root, "^b$", 0));
+            Assert.True(XmlDocumentHelper.SetElement(root, "c", 2, 0));
+            Assert.Equal("2", root["c"].InnerText);
+            XmlDocumentHelper.SetAttributeOrElement(root, "^b$", "b", 3, 0);
+            Assert.Equal("<a><b>3</b><c>2</c></a>", root.OuterXml);
+        }
+
+        [Fact]
+        public void SetAttribute_NullValueRemovesTheAttribute()
+        {
+            XmlNode root = Load("<a b='1' />").DocumentElement;
+
+            Assert.False(XmlDocumentHelper.SetAttribute(root, "b", null, 0));
+            Assert.Equal(0, root.Attributes.Count);
+        }
+
+        [Fact]
+        public void ImportNamespaces_SetsOnlyTheDeclarationOfTheSamePrefix()
+        {
+            XmlDocument doc = Load("<xml xmlns:xx='urn:xx' />");
+
+            XmlDocumentHelper.ImportNamespaces(doc, Load("<Grid xmlns='" + Presentation + "' xmlns:x='" + Xaml + "' />"));
+
+            Assert.Equal(Presentation, doc.DocumentElement.GetAttribute("xmlns"));
+            Assert.Equal(Xaml, doc.DocumentElement.GetAttribute("xmlns:x"));
+            Assert.Equal("urn:xx", doc.DocumentElement.GetAttribute("xmlns:xx"));
+        }
     }
 }
