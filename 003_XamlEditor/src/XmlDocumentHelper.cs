@@ -255,11 +255,11 @@ namespace XamlEditor
         /// <returns>Returns true if the element is added or already exists, else returns false;</returns>
         public static bool SetAttribute(XmlNode node, string name, object value, object ingoreIfDefaultValue)
         {
-            // A null value counts as default even when no default is given, because
-            // ReferenceEquals(null, null) is true. So null removes the attribute, and any other
-            // value is written when the default is null.
+            // A null value counts as default even when no default is given, so null removes the
+            // attribute, and any other value is written when the default is null.
             bool ingoreDefaultValue = IsDefaultValue(value, ingoreIfDefaultValue);
-            XmlAttribute attNode = GetAttributeNode(node, name);
+            // The attribute is found by its whole name, the one it is created with.
+            XmlAttribute attNode = node.Attributes[name];
 
             if (!ingoreDefaultValue)
             {
@@ -614,7 +614,7 @@ namespace XamlEditor
         {
             // set default namespace (xmlns=)
             if (nsSourceManager.DefaultNamespace != "")
-                destDoc.DocumentElement.SetAttribute("xmlns", nsSourceManager.DefaultNamespace);
+                SetAttribute(destDoc.DocumentElement, "xmlns", nsSourceManager.DefaultNamespace, null);
 
             foreach (string ns in nsSourceManager)
             {
@@ -622,7 +622,7 @@ namespace XamlEditor
                 if (ns != "xmlns" && ns != "xml" && ns != "")
                 {
                     string attribName = "xmlns" + (ns != "" ? ":" + ns : "");
-                    destDoc.DocumentElement.SetAttribute(attribName, nsSourceManager.LookupNamespace(ns));
+                    SetAttribute(destDoc.DocumentElement, attribName, nsSourceManager.LookupNamespace(ns), null);
                 }
             }
         }
