@@ -275,8 +275,9 @@ namespace XamlEditor
                             if (nodeSrc != null && mergeDoc.GetProjectItem(nodeSrc) != null)
                             {
                                 // The pattern matches any attribute or element name that ends with
-                                // the property name, so both "Mass" and "Body.Mass" qualify.
-                                XmlDocumentHelper.SetAttributeOrElement(nodeSrc, ".*" + propertyName + "$", propertyName, newValue.ToString(), ignoreIfDefaultValue);
+                                // the property name, so both "Mass" and "Body.Mass" qualify. The value
+                                // is written in the invariant culture that XAML reads.
+                                XmlDocumentHelper.SetAttributeOrElement(nodeSrc, ".*" + propertyName + "$", propertyName, Convert.ToString(newValue, System.Globalization.CultureInfo.InvariantCulture), ignoreIfDefaultValue);
                                 mergeDoc.UpdateProjectItem(nodeSrc.OwnerDocument);
                                 return true;
                             }
