@@ -1,5 +1,4 @@
 using System;
-using System.Windows;
 
 namespace AttachedServicesLib
 {
@@ -44,7 +43,7 @@ namespace AttachedServicesLib
                 retValue += o.GetType();
                 // An explicit lookup key is shown for every object; without one, each object's own
                 // inherited key is shown if it has one.
-                object objKey = key ?? AttachedServices.GetKeyInherited(o as DependencyObject);
+                object objKey = key ?? AttachedServices.GetKeyInherited(o);
                 if (objKey != null) retValue += String.Format("(Key={0})", objKey);
                 retValue += ", ";
             }

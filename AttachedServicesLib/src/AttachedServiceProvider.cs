@@ -53,7 +53,7 @@ namespace AttachedServicesLib {
                 if (isType || providerType != null)
                 {
                     //auf berenstimmten Key und Type prüfen - Type ist in jedem Fall gegeben
-                    object objKey = AttachedServices.GetKey(obj as DependencyObject);
+                    object objKey = AttachedServices.GetKey(obj);
                     if (key != null)
                     {
                         if (key.Equals(objKey))

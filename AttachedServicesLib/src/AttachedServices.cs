@@ -163,7 +163,7 @@ namespace AttachedServicesLib
                 // it is attached to (recursively), then the key it was found under. This walks
                 // AttachedObject links, not the visual tree.
                 return depObj.GetValue(KeyProperty) ?? 
-                    GetKeyInherited(GetAttachedObject(depObj) as DependencyObject) ??
+                    GetKeyInherited(GetAttachedObject(depObj)) ??
                     GetFoundOnKey(depObj);
             }
             return null;
@@ -365,9 +365,9 @@ namespace AttachedServicesLib
             return obj;
         }
 
-        public static T GetService<T>(bool mustExit, params object[] objects)
+        public static T GetService<T>(bool mustExist, params object[] objects)
         {
-            return (T)GetService(typeof(T), mustExit, objects);
+            return (T)GetService(typeof(T), mustExist, objects);
         }
 
         public static T GetServiceByKey<T>(object key, params object[] objects)
@@ -426,11 +426,11 @@ namespace AttachedServicesLib
 
             // A provider is created and attached only when none exists. An existing provider that
             // is not an IAttachedServicesProvider causes the ArgumentException below.
-            IExServiceProvider serviceProvider = GetServiceProvider(obj) as IExServiceProvider;
+            IExServiceProvider serviceProvider = GetServiceProvider(obj);
             if (serviceProvider == null)
             {
                 serviceProvider = new AttachedServicesProvider();
-                SetServiceProvider(obj, (AttachedServicesProvider) serviceProvider);
+                SetServiceProvider(obj, serviceProvider);
             }
             IAttachedServicesProvider sp = serviceProvider as IAttachedServicesProvider;
             if (sp == null)
