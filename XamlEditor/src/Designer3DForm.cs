@@ -102,7 +102,7 @@ namespace XamlEditor
 				_host.SnapsToDevicePixels = true;
 				_host.Background = Brushes.DarkBlue;
 
-				_modelViewHost.Child = (UIElement)_host;
+				_modelViewHost.Child = _host;
 			}
 
 			MemoryStream stream = new MemoryStream();
@@ -148,7 +148,7 @@ namespace XamlEditor
 				}
 				else if (model is Model3D)
 				{
-					visuals.Add((ModelVisual3D)new ModelVisual3D() { Content = (Model3D)model });
+					visuals.Add(new ModelVisual3D() { Content = (Model3D)model });
 				}
 
 				if (_designer == null)
@@ -535,9 +535,9 @@ namespace XamlEditor
 				Designer3D.SetIsInteractive(_Terrain, false);
 
 				MaterialGroup material = new MaterialGroup();
-				Material riterial = new DiffuseMaterial(Brushes.Black);
+				Material diffuseMaterial = new DiffuseMaterial(Brushes.Black);
 				Material emissiveMaterial = new EmissiveMaterial(new SolidColorBrush(Color.FromArgb(255, 100, 100, 100)));
-				material.Children.Add(riterial);
+				material.Children.Add(diffuseMaterial);
 				material.Children.Add(emissiveMaterial);
 				_Terrain.Material = material;
 				emissiveMaterial = new EmissiveMaterial(new SolidColorBrush(Color.FromArgb(180, 100, 100, 100)));
