@@ -1164,12 +1164,11 @@ namespace XamlEditor
         /// </summary>
         void _inputFileWatcher_Changed(object sender, FileSystemEventArgs e)
         {
-            MethodInvoker invoker = null;
             if (e.ChangeType == WatcherChangeTypes.Changed)
             {
                 if (e.FullPath == _project.InputFilename)
                 {
-                    if (invoker == null) invoker = delegate
+                    MethodInvoker invoker = delegate
                     {
                         // The writing program may still hold the file when Changed fires. Reading
                         // is retried every 50 ms on IOException, for up to 5000 ms. The UI thread
@@ -2014,16 +2013,15 @@ namespace XamlEditor
 
             foreach (Namespace nameSpace in nameSpaces)
             {
-                Namespace currentNameSpace = nameSpace;
                 // An empty name stands for the default namespace: "" gives "xmlns", and "newton"
                 // gives "xmlns:newton".
-                string attributeName = "xmlns" + (currentNameSpace.Name != "" ? ":" + currentNameSpace.Name : ""); 
+                string attributeName = "xmlns" + (nameSpace.Name != "" ? ":" + nameSpace.Name : ""); 
                 XmlAttribute xmlNamespaceAttribute = doc.DocumentElement.Attributes[attributeName];
                 if (xmlNamespaceAttribute == null) {
                     xmlNamespaceAttribute = doc.CreateAttribute(attributeName);
                     doc.DocumentElement.Attributes.Append(xmlNamespaceAttribute);
                 }
-                xmlNamespaceAttribute.Value = currentNameSpace.GetUrlString();
+                xmlNamespaceAttribute.Value = nameSpace.GetUrlString();
             }
 		}
 		
@@ -2584,7 +2582,7 @@ namespace XamlEditor
                 current = current.FirstChild;
                 if (current != null)
                 {
-                    XmlNode xmlNode = XmlSceneDocumentHelper.SetPropertyValue(current, Body.JointProperty, typeof(SliderJoint));
+                    XmlSceneDocumentHelper.SetPropertyValue(current, Body.JointProperty, typeof(SliderJoint));
                 }
             }
             catch (Exception exception)
@@ -2735,7 +2733,7 @@ namespace XamlEditor
                 XmlNode current = doc.SelectSingleNode("//default:current", nsManager);
                 if (current != null)
                 {
-                    XmlNode xmlNode = XmlSceneDocumentHelper.SetPropertyValue(current, World.BodyProperty, "null", true);
+                    XmlSceneDocumentHelper.SetPropertyValue(current, World.BodyProperty, "null", true);
                 }
             }
             catch (Exception exception)
@@ -2765,7 +2763,7 @@ namespace XamlEditor
                 current = current.FirstChild;
                 if (current != null)
                 {
-                    XmlNode xmlNode = XmlSceneDocumentHelper.SetPropertyValue(current, Body.JointProperty, typeof(UserJoint));
+                    XmlSceneDocumentHelper.SetPropertyValue(current, Body.JointProperty, typeof(UserJoint));
                 }
             }
             catch (Exception exception)
@@ -2800,7 +2798,7 @@ namespace XamlEditor
                 if (current != null)
                 {
                     current = current.FirstChild;
-                    XmlNode xmlNode = XmlSceneDocumentHelper.SetPropertyDefaultValue(current, typeof(UserJoint), constraintType);
+                    XmlSceneDocumentHelper.SetPropertyDefaultValue(current, typeof(UserJoint), constraintType);
                 } else
                 {
                     if (!retrying) {
