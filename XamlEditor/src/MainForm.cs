@@ -1435,7 +1435,7 @@ namespace XamlEditor
 					break;
 			}
 
-            foreach(XmlNode node2 in xmlElement.ChildNodes) AddNode(treeNode, node2);
+            foreach(XmlNode childNode in xmlElement.ChildNodes) AddNode(treeNode, childNode);
         }
 
 		private void UpdateTreeNodeColor(TreeNode n)
@@ -1647,23 +1647,23 @@ namespace XamlEditor
 					foreach (XmlNode subMesh in ogreDoc.SelectNodes("mesh/submeshes/submesh")) {
 						XmlNode geometryModel3D = doc.CreateElement("GeometryModel3D", PRESENTATION_NAMESPACE_URI);
 						importModel3DGroup.AppendChild(geometryModel3D);
-						XmlNode mgm1 = doc.CreateElement("GeometryModel3D.Material", PRESENTATION_NAMESPACE_URI);
-						geometryModel3D.AppendChild(mgm1);
-                        XmlNode mgm2 = doc.CreateElement("DiffuseMaterial", PRESENTATION_NAMESPACE_URI);
-						mgm1.AppendChild(mgm2);
-						mgm1 = mgm2;
-                        mgm2 = doc.CreateElement("DiffuseMaterial.Brush", PRESENTATION_NAMESPACE_URI);
-						mgm1.AppendChild(mgm2);
-						mgm1 = mgm2;
-                        mgm2 = doc.CreateElement("SolidColorBrush", PRESENTATION_NAMESPACE_URI);
-						mgm1.AppendChild(mgm2);
-						mgm1 = mgm2;
+						XmlNode materialNode = doc.CreateElement("GeometryModel3D.Material", PRESENTATION_NAMESPACE_URI);
+						geometryModel3D.AppendChild(materialNode);
+                        XmlNode materialChild = doc.CreateElement("DiffuseMaterial", PRESENTATION_NAMESPACE_URI);
+						materialNode.AppendChild(materialChild);
+						materialNode = materialChild;
+                        materialChild = doc.CreateElement("DiffuseMaterial.Brush", PRESENTATION_NAMESPACE_URI);
+						materialNode.AppendChild(materialChild);
+						materialNode = materialChild;
+                        materialChild = doc.CreateElement("SolidColorBrush", PRESENTATION_NAMESPACE_URI);
+						materialNode.AppendChild(materialChild);
+						materialNode = materialChild;
 						XmlAttribute attributeColor = doc.CreateAttribute("Color");
 						attributeColor.Value = "White";
-						mgm1.Attributes.Append(attributeColor);
+						materialNode.Attributes.Append(attributeColor);
 						attributeColor = doc.CreateAttribute("Opacity");
 						attributeColor.Value = "1";
-						mgm1.Attributes.Append(attributeColor);
+						materialNode.Attributes.Append(attributeColor);
 
                         XmlNode geometry3DNode = doc.CreateElement("GeometryModel3D.Geometry", PRESENTATION_NAMESPACE_URI);
                         geometryModel3D.AppendChild(geometry3DNode);
@@ -1777,9 +1777,9 @@ namespace XamlEditor
 				}
 			}
 
-            foreach (XmlElement scaleNode in _doc.SelectNodes("//default:AxisAngleRotation3D", nsManager)) {
-				if (scaleNode.GetAttribute<double>("Angle", 0) == 0) {
-					scaleNode.ParentNode.RemoveChild(scaleNode);
+            foreach (XmlElement axisAngleNode in _doc.SelectNodes("//default:AxisAngleRotation3D", nsManager)) {
+				if (axisAngleNode.GetAttribute<double>("Angle", 0) == 0) {
+					axisAngleNode.ParentNode.RemoveChild(axisAngleNode);
 					updated = true;
 				}
 			}
@@ -1871,36 +1871,36 @@ namespace XamlEditor
 		/// is the case for the preview.
 		/// </summary>
 		private XmlMergeDocument ConvertXml(XmlDocument doc, bool everything) {
-			XmlDocument doc2 = new XmlDocument();
-			doc2.AppendChild(doc2.ImportNode(doc.DocumentElement, false));
+			XmlDocument outputDoc = new XmlDocument();
+			outputDoc.AppendChild(outputDoc.ImportNode(doc.DocumentElement, false));
 			
-			AddNamespaces(doc2);
+			AddNamespaces(outputDoc);
 
-		    XmlNamespaceManager nsManager = doc2.CreateNamespaceManager();
+		    XmlNamespaceManager nsManager = outputDoc.CreateNamespaceManager();
 
 		    IDictionary<XmlNode, XmlNode> projectItemMapping = new Dictionary<XmlNode, XmlNode>();
-		    foreach (XmlNode childNode in XmlDocumentHelper.ImportNodesMappingNamespace(projectItemMapping, doc2, doc.DocumentElement.ChildNodes, true))
+		    foreach (XmlNode childNode in XmlDocumentHelper.ImportNodesMappingNamespace(projectItemMapping, outputDoc, doc.DocumentElement.ChildNodes, true))
 		    {
-		        doc2.DocumentElement.AppendChild(childNode);
+		        outputDoc.DocumentElement.AppendChild(childNode);
 		    }
 
-            XmlMergeDocument mergeDocument = new XmlMergeDocument(doc2, projectItemMapping);
+            XmlMergeDocument mergeDocument = new XmlMergeDocument(outputDoc, projectItemMapping);
 		    if (everything) {
-				XmlAttribute classAttribute = doc2.DocumentElement.Attributes["x:Class"];
+				XmlAttribute classAttribute = outputDoc.DocumentElement.Attributes["x:Class"];
 				if (_project.Class != "") {
 					// The x:Class attribute is only created when the "x" prefix is declared,
 					// because an attribute cannot be given a namespace without its URI.
 					if (classAttribute == null && nsManager.HasNamespace("x")) {
-						classAttribute = doc2.CreateAttribute("x", "Class", nsManager.LookupNamespace("x"));
-						doc2.DocumentElement.Attributes.Append(classAttribute);
+						classAttribute = outputDoc.CreateAttribute("x", "Class", nsManager.LookupNamespace("x"));
+						outputDoc.DocumentElement.Attributes.Append(classAttribute);
 					}
 					if (classAttribute != null) classAttribute.Value = _project.Class;
-				} else if (classAttribute != null) doc2.DocumentElement.Attributes.Remove(classAttribute);
+				} else if (classAttribute != null) outputDoc.DocumentElement.Attributes.Remove(classAttribute);
 			} else {
-				XmlAttribute classAttribute = doc2.DocumentElement.Attributes["x:Class"];
-				if (classAttribute != null) doc2.DocumentElement.Attributes.Remove(classAttribute);
+				XmlAttribute classAttribute = outputDoc.DocumentElement.Attributes["x:Class"];
+				if (classAttribute != null) outputDoc.DocumentElement.Attributes.Remove(classAttribute);
 			}
-            ApplyProjectItemNode(mergeDocument, doc2.DocumentElement, nsManager);
+            ApplyProjectItemNode(mergeDocument, outputDoc.DocumentElement, nsManager);
 
             return mergeDocument;
 		}
