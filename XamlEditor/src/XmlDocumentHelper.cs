@@ -577,20 +577,20 @@ namespace XamlEditor
         /// </summary>
         public static XmlAttribute AddAttribute(this XmlNode node, string qualifiedName, string namespaceURI, string value)
         {
-            XmlAttribute xmlAttributeOne = node.OwnerDocument.CreateAttribute(qualifiedName, namespaceURI);
-            node.Attributes.Append(xmlAttributeOne);
+            XmlAttribute attribute = node.OwnerDocument.CreateAttribute(qualifiedName, namespaceURI);
+            node.Attributes.Append(attribute);
             if (value != null)
-                xmlAttributeOne.Value = value;
-            return xmlAttributeOne;
+                attribute.Value = value;
+            return attribute;
         }
 
         public static XmlAttribute AddAttribute(this XmlNode node, string name, string value)
         {
-            XmlAttribute xmlAttributeOne = node.OwnerDocument.CreateAttribute(name);
-            node.Attributes.Append(xmlAttributeOne);
+            XmlAttribute attribute = node.OwnerDocument.CreateAttribute(name);
+            node.Attributes.Append(attribute);
             if (value != null)
-                xmlAttributeOne.Value = value;
-            return xmlAttributeOne;
+                attribute.Value = value;
+            return attribute;
         }
 
         public static XmlAttribute AddAttribute(this XmlNode node, string name)
@@ -695,8 +695,8 @@ namespace XamlEditor
                 return false;
             else
             {
-                string defaultStr = value.ToString();
-                return (defaultStr == defaultValue.ToString());
+                string valueText = value.ToString();
+                return (valueText == defaultValue.ToString());
             }
         }
 
