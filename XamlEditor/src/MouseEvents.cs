@@ -202,7 +202,7 @@ namespace XamlEditor
         {
             // One wheel notch reports 120, so this counts notches. Integer division gives 240 → 2
             // and -120 → -1, and a partial step such as 60 gives 0.
-            _wheelDelta = e.Delta / 120;
+            _wheelDelta = e.Delta / Mouse.MouseWheelDeltaForOneLine;
             OnPropertyChanged("WheelDelta");
             // The original raw delta goes on the raised args, not the notch count.
             var rargs = new MouseWheelEventArgs(e.MouseDevice, e.Timestamp, e.Delta);
