@@ -87,16 +87,16 @@ namespace XamlEditor
             XmlNode node = _dom.GetNode(edText.ActiveTextAreaControl.Caret.Position, typeof(XmlElement));
             if (node != null)
             {
-                string s = "";
+                string path = "";
                 // Builds the path from the caret up to the root. For example, caret in <b> inside
                 // <a> gives "a > b > ".
                 while (node != null && !(node is XmlDocument))
                 {
-                    s = node.Name + " > " + s;
+                    path = node.Name + " > " + path;
                     node = node.ParentNode;
                 }
 
-                lblNodes.Text = s;
+                lblNodes.Text = path;
             }
             else
                 lblNodes.Text = "";
@@ -112,9 +112,9 @@ namespace XamlEditor
         public void SetContent(string newTextContent, bool holdCaret)
         {
             // The caret is captured before the text is replaced. Replacing the text would move it.
-            System.Drawing.Point pt = edText.ActiveTextAreaControl.Caret.Position;
+            System.Drawing.Point caretPosition = edText.ActiveTextAreaControl.Caret.Position;
             TextContent = newTextContent;
-            if (holdCaret) edText.ActiveTextAreaControl.Caret.Position = pt;
+            if (holdCaret) edText.ActiveTextAreaControl.Caret.Position = caretPosition;
 
             edText.Invalidate(true);
         }
