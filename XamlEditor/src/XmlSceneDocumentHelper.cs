@@ -35,16 +35,16 @@ namespace XamlEditor
             // Splits a XAML namespace value such as "clr-namespace:A.B;assembly=C" into its parts.
             // A part that is only the bare key, with nothing after it, is ignored and leaves that
             // value as "".
-            string[] namespaces = namespaceUrl.Split(';');
-            foreach (string ns in namespaces)
+            string[] parts = namespaceUrl.Split(';');
+            foreach (string rawPart in parts)
             {
-                string nst = ns.Trim();
+                string part = rawPart.Trim();
                 // 14 is the length of "clr-namespace:" and 9 the length of "assembly=". The Length
                 // checks require a non-empty value after the key.
-                if (nst.Length > 14 && nst.StartsWith("clr-namespace:"))
-                    clrNamespace = nst.Substring(14);
-                else if (nst.Length > 9 && nst.StartsWith("assembly=")) 
-                    assemblyName = nst.Substring(9);
+                if (part.Length > 14 && part.StartsWith("clr-namespace:"))
+                    clrNamespace = part.Substring(14);
+                else if (part.Length > 9 && part.StartsWith("assembly=")) 
+                    assemblyName = part.Substring(9);
             }
 
             return new NamespaceMapEntry(xmlNamespace, assemblyName, clrNamespace);
@@ -160,8 +160,8 @@ namespace XamlEditor
 
                                 if (body.Joint is UserJoint)
                                 {
-                                    UserJoint j = (UserJoint)body.Joint;
-                                    SetChildrenAttachedProperties(j.Constraints, jointNode.ChildNodes);
+                                    UserJoint userJoint = (UserJoint)body.Joint;
+                                    SetChildrenAttachedProperties(userJoint.Constraints, jointNode.ChildNodes);
                                 }
                             }
                         }
