@@ -2850,15 +2850,15 @@ namespace XamlEditor
 
 	    private TreeNode FindProjectItemNode(ProjectItem projectItem, TreeNodeCollection nodes)
 	    {
-	        foreach (TreeNode foundNode in nodes)
+	        foreach (TreeNode treeNode in nodes)
 	        {
-                XmlNode node = (XmlNode)foundNode.Tag;
+                XmlNode node = (XmlNode)treeNode.Tag;
                 string path = ProjectItems.GetNodePath(node);
                 if (path != null) {
-                    if (path == projectItem.Path) return foundNode;
+                    if (path == projectItem.Path) return treeNode;
                 }
                                 
-                TreeNode childNode = FindProjectItemNode(projectItem, foundNode.Nodes);
+                TreeNode childNode = FindProjectItemNode(projectItem, treeNode.Nodes);
 	            if (childNode != null) return childNode;
 	        }
 
