@@ -1164,12 +1164,11 @@ namespace XamlEditor
         /// </summary>
         void _inputFileWatcher_Changed(object sender, FileSystemEventArgs e)
         {
-            MethodInvoker invoker = null;
             if (e.ChangeType == WatcherChangeTypes.Changed)
             {
                 if (e.FullPath == _project.InputFilename)
                 {
-                    if (invoker == null) invoker = delegate
+                    MethodInvoker invoker = delegate
                     {
                         // The writing program may still hold the file when Changed fires. Reading
                         // is retried every 50 ms on IOException, for up to 5000 ms. The UI thread
@@ -1436,7 +1435,7 @@ namespace XamlEditor
 					break;
 			}
 
-            foreach(XmlNode node2 in xmlElement.ChildNodes) AddNode(treeNode, node2);
+            foreach(XmlNode childNode in xmlElement.ChildNodes) AddNode(treeNode, childNode);
         }
 
 		private void UpdateTreeNodeColor(TreeNode n)
@@ -1648,23 +1647,23 @@ namespace XamlEditor
 					foreach (XmlNode subMesh in ogreDoc.SelectNodes("mesh/submeshes/submesh")) {
 						XmlNode geometryModel3D = doc.CreateElement("GeometryModel3D", PRESENTATION_NAMESPACE_URI);
 						importModel3DGroup.AppendChild(geometryModel3D);
-						XmlNode mgm1 = doc.CreateElement("GeometryModel3D.Material", PRESENTATION_NAMESPACE_URI);
-						geometryModel3D.AppendChild(mgm1);
-                        XmlNode mgm2 = doc.CreateElement("DiffuseMaterial", PRESENTATION_NAMESPACE_URI);
-						mgm1.AppendChild(mgm2);
-						mgm1 = mgm2;
-                        mgm2 = doc.CreateElement("DiffuseMaterial.Brush", PRESENTATION_NAMESPACE_URI);
-						mgm1.AppendChild(mgm2);
-						mgm1 = mgm2;
-                        mgm2 = doc.CreateElement("SolidColorBrush", PRESENTATION_NAMESPACE_URI);
-						mgm1.AppendChild(mgm2);
-						mgm1 = mgm2;
+						XmlNode materialNode = doc.CreateElement("GeometryModel3D.Material", PRESENTATION_NAMESPACE_URI);
+						geometryModel3D.AppendChild(materialNode);
+                        XmlNode materialChild = doc.CreateElement("DiffuseMaterial", PRESENTATION_NAMESPACE_URI);
+						materialNode.AppendChild(materialChild);
+						materialNode = materialChild;
+                        materialChild = doc.CreateElement("DiffuseMaterial.Brush", PRESENTATION_NAMESPACE_URI);
+						materialNode.AppendChild(materialChild);
+						materialNode = materialChild;
+                        materialChild = doc.CreateElement("SolidColorBrush", PRESENTATION_NAMESPACE_URI);
+						materialNode.AppendChild(materialChild);
+						materialNode = materialChild;
 						XmlAttribute attributeColor = doc.CreateAttribute("Color");
 						attributeColor.Value = "White";
-						mgm1.Attributes.Append(attributeColor);
+						materialNode.Attributes.Append(attributeColor);
 						attributeColor = doc.CreateAttribute("Opacity");
 						attributeColor.Value = "1";
-						mgm1.Attributes.Append(attributeColor);
+						materialNode.Attributes.Append(attributeColor);
 
                         XmlNode geometry3DNode = doc.CreateElement("GeometryModel3D.Geometry", PRESENTATION_NAMESPACE_URI);
                         geometryModel3D.AppendChild(geometry3DNode);
@@ -1778,9 +1777,9 @@ namespace XamlEditor
 				}
 			}
 
-            foreach (XmlElement scaleNode in _doc.SelectNodes("//default:AxisAngleRotation3D", nsManager)) {
-				if (scaleNode.GetAttribute<double>("Angle", 0) == 0) {
-					scaleNode.ParentNode.RemoveChild(scaleNode);
+            foreach (XmlElement axisAngleNode in _doc.SelectNodes("//default:AxisAngleRotation3D", nsManager)) {
+				if (axisAngleNode.GetAttribute<double>("Angle", 0) == 0) {
+					axisAngleNode.ParentNode.RemoveChild(axisAngleNode);
 					updated = true;
 				}
 			}
@@ -1872,36 +1871,36 @@ namespace XamlEditor
 		/// is the case for the preview.
 		/// </summary>
 		private XmlMergeDocument ConvertXml(XmlDocument doc, bool everything) {
-			XmlDocument doc2 = new XmlDocument();
-			doc2.AppendChild(doc2.ImportNode(doc.DocumentElement, false));
+			XmlDocument outputDoc = new XmlDocument();
+			outputDoc.AppendChild(outputDoc.ImportNode(doc.DocumentElement, false));
 			
-			AddNamespaces(doc2);
+			AddNamespaces(outputDoc);
 
-		    XmlNamespaceManager nsManager = doc2.CreateNamespaceManager();
+		    XmlNamespaceManager nsManager = outputDoc.CreateNamespaceManager();
 
 		    IDictionary<XmlNode, XmlNode> projectItemMapping = new Dictionary<XmlNode, XmlNode>();
-		    foreach (XmlNode childNode in XmlDocumentHelper.ImportNodesMappingNamespace(projectItemMapping, doc2, doc.DocumentElement.ChildNodes, true))
+		    foreach (XmlNode childNode in XmlDocumentHelper.ImportNodesMappingNamespace(projectItemMapping, outputDoc, doc.DocumentElement.ChildNodes, true))
 		    {
-		        doc2.DocumentElement.AppendChild(childNode);
+		        outputDoc.DocumentElement.AppendChild(childNode);
 		    }
 
-            XmlMergeDocument mergeDocument = new XmlMergeDocument(doc2, projectItemMapping);
+            XmlMergeDocument mergeDocument = new XmlMergeDocument(outputDoc, projectItemMapping);
 		    if (everything) {
-				XmlAttribute classAttribute = doc2.DocumentElement.Attributes["x:Class"];
+				XmlAttribute classAttribute = outputDoc.DocumentElement.Attributes["x:Class"];
 				if (_project.Class != "") {
 					// The x:Class attribute is only created when the "x" prefix is declared,
 					// because an attribute cannot be given a namespace without its URI.
 					if (classAttribute == null && nsManager.HasNamespace("x")) {
-						classAttribute = doc2.CreateAttribute("x", "Class", nsManager.LookupNamespace("x"));
-						doc2.DocumentElement.Attributes.Append(classAttribute);
+						classAttribute = outputDoc.CreateAttribute("x", "Class", nsManager.LookupNamespace("x"));
+						outputDoc.DocumentElement.Attributes.Append(classAttribute);
 					}
 					if (classAttribute != null) classAttribute.Value = _project.Class;
-				} else if (classAttribute != null) doc2.DocumentElement.Attributes.Remove(classAttribute);
+				} else if (classAttribute != null) outputDoc.DocumentElement.Attributes.Remove(classAttribute);
 			} else {
-				XmlAttribute classAttribute = doc2.DocumentElement.Attributes["x:Class"];
-				if (classAttribute != null) doc2.DocumentElement.Attributes.Remove(classAttribute);
+				XmlAttribute classAttribute = outputDoc.DocumentElement.Attributes["x:Class"];
+				if (classAttribute != null) outputDoc.DocumentElement.Attributes.Remove(classAttribute);
 			}
-            ApplyProjectItemNode(mergeDocument, doc2.DocumentElement, nsManager);
+            ApplyProjectItemNode(mergeDocument, outputDoc.DocumentElement, nsManager);
 
             return mergeDocument;
 		}
@@ -2014,16 +2013,15 @@ namespace XamlEditor
 
             foreach (Namespace nameSpace in nameSpaces)
             {
-                Namespace currentNameSpace = nameSpace;
                 // An empty name stands for the default namespace: "" gives "xmlns", and "newton"
                 // gives "xmlns:newton".
-                string attributeName = "xmlns" + (currentNameSpace.Name != "" ? ":" + currentNameSpace.Name : ""); 
+                string attributeName = "xmlns" + (nameSpace.Name != "" ? ":" + nameSpace.Name : ""); 
                 XmlAttribute xmlNamespaceAttribute = doc.DocumentElement.Attributes[attributeName];
                 if (xmlNamespaceAttribute == null) {
                     xmlNamespaceAttribute = doc.CreateAttribute(attributeName);
                     doc.DocumentElement.Attributes.Append(xmlNamespaceAttribute);
                 }
-                xmlNamespaceAttribute.Value = currentNameSpace.GetUrlString();
+                xmlNamespaceAttribute.Value = nameSpace.GetUrlString();
             }
 		}
 		
@@ -2584,7 +2582,7 @@ namespace XamlEditor
                 current = current.FirstChild;
                 if (current != null)
                 {
-                    XmlNode xmlNode = XmlSceneDocumentHelper.SetPropertyValue(current, Body.JointProperty, typeof(SliderJoint));
+                    XmlSceneDocumentHelper.SetPropertyValue(current, Body.JointProperty, typeof(SliderJoint));
                 }
             }
             catch (Exception exception)
@@ -2735,7 +2733,7 @@ namespace XamlEditor
                 XmlNode current = doc.SelectSingleNode("//default:current", nsManager);
                 if (current != null)
                 {
-                    XmlNode xmlNode = XmlSceneDocumentHelper.SetPropertyValue(current, World.BodyProperty, "null", true);
+                    XmlSceneDocumentHelper.SetPropertyValue(current, World.BodyProperty, "null", true);
                 }
             }
             catch (Exception exception)
@@ -2765,7 +2763,7 @@ namespace XamlEditor
                 current = current.FirstChild;
                 if (current != null)
                 {
-                    XmlNode xmlNode = XmlSceneDocumentHelper.SetPropertyValue(current, Body.JointProperty, typeof(UserJoint));
+                    XmlSceneDocumentHelper.SetPropertyValue(current, Body.JointProperty, typeof(UserJoint));
                 }
             }
             catch (Exception exception)
@@ -2800,7 +2798,7 @@ namespace XamlEditor
                 if (current != null)
                 {
                     current = current.FirstChild;
-                    XmlNode xmlNode = XmlSceneDocumentHelper.SetPropertyDefaultValue(current, typeof(UserJoint), constraintType);
+                    XmlSceneDocumentHelper.SetPropertyDefaultValue(current, typeof(UserJoint), constraintType);
                 } else
                 {
                     if (!retrying) {
@@ -2852,15 +2850,15 @@ namespace XamlEditor
 
 	    private TreeNode FindProjectItemNode(ProjectItem projectItem, TreeNodeCollection nodes)
 	    {
-	        foreach (TreeNode foundNode in nodes)
+	        foreach (TreeNode treeNode in nodes)
 	        {
-                XmlNode node = (XmlNode)foundNode.Tag;
+                XmlNode node = (XmlNode)treeNode.Tag;
                 string path = ProjectItems.GetNodePath(node);
                 if (path != null) {
-                    if (path == projectItem.Path) return foundNode;
+                    if (path == projectItem.Path) return treeNode;
                 }
                                 
-                TreeNode childNode = FindProjectItemNode(projectItem, foundNode.Nodes);
+                TreeNode childNode = FindProjectItemNode(projectItem, treeNode.Nodes);
 	            if (childNode != null) return childNode;
 	        }
 
