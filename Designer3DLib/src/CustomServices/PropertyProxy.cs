@@ -25,4 +25,11 @@ namespace Designer3DLib.CustomServices
 
 		#endregion
 	}
+
+	/// <summary>
+	/// Non-generic form so it can be declared in XAML.
+	/// </summary>
+	public class PropertyProxy : PropertyProxy<object>
+	{
+	}
 }
