@@ -77,26 +77,23 @@ namespace Designer3DLib.Gizmos3D
 
 		private static void OnModesPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			MultiManipulatorGizmo This = (MultiManipulatorGizmo)d;
+			MultiManipulatorGizmo gizmo = (MultiManipulatorGizmo)d;
 			MultiManipulatorModes modes = (MultiManipulatorModes)e.NewValue;
 
-			CompoundVisual3D xArrow = This._x.ArrowVisual, yArrow = This._y.ArrowVisual;
 			bool visible;
 			// Each mode flag shows or hides one kind of handle on all three axes together; a flag
 			// test above zero means any bit of that mode is set.
-			This._z.ArrowVisual.IsVisible = visible = (modes & MultiManipulatorModes.Translate) > 0;
-			yArrow.IsVisible = visible = visible;
-			xArrow.IsVisible = visible;
+			gizmo._z.ArrowVisual.IsVisible = visible = (modes & MultiManipulatorModes.Translate) > 0;
+			gizmo._y.ArrowVisual.IsVisible = visible;
+			gizmo._x.ArrowVisual.IsVisible = visible;
 
-			CompoundVisual3D xScale = This._x.ScaleVisual, yScale = This._y.ScaleVisual;
-			This._z.ScaleVisual.IsVisible = visible = (modes & MultiManipulatorModes.Scale) > 0;
-			yScale.IsVisible = visible = visible;
-			xScale.IsVisible = visible;
+			gizmo._z.ScaleVisual.IsVisible = visible = (modes & MultiManipulatorModes.Scale) > 0;
+			gizmo._y.ScaleVisual.IsVisible = visible;
+			gizmo._x.ScaleVisual.IsVisible = visible;
 
-			CompoundVisual3D xRotate = This._x.RotateVisual, yRotate = This._y.RotateVisual;
-			This._z.RotateVisual.IsVisible = visible = (modes & MultiManipulatorModes.Rotate) > 0;
-			yRotate.IsVisible = visible = visible;
-			xRotate.IsVisible = visible;
+			gizmo._z.RotateVisual.IsVisible = visible = (modes & MultiManipulatorModes.Rotate) > 0;
+			gizmo._y.RotateVisual.IsVisible = visible;
+			gizmo._x.RotateVisual.IsVisible = visible;
 		}
 
 		public MultiManipulatorArrowGizmo XArrow
