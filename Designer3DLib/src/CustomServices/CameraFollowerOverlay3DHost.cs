@@ -76,9 +76,9 @@ namespace Designer3DLib.CustomServices
 			_selecting = true;
 			base.OnSelectItemExecuted(sender, e);
 			ISelectionBehaviour selection;
-			object obj;
+			object hoveredItem;
 			IPropertyProxy proxy;
-			object set;
+			object item;
 			// A null parameter means select whatever gizmo is under the mouse, using its "Object"
 			// proxy value when one is attached.
 			if (e.Parameter == null)
@@ -88,11 +88,11 @@ namespace Designer3DLib.CustomServices
 					selection = AttachedServices.GetServiceByKey<ISelectionBehaviour>(e.Parameter, this);
 					if (selection != null)
 					{
-						obj = _mouseOverGizmoResult.Gizmo;
+						hoveredItem = _mouseOverGizmoResult.Gizmo;
 						proxy = AttachedServices.GetServiceByKey<IPropertyProxy>("Object", _mouseOverGizmoResult.Gizmo);
 						if (proxy != null)
-							obj = proxy.Value;
-						selection.SelectItem(obj, true);
+							hoveredItem = proxy.Value;
+						selection.SelectItem(hoveredItem, true);
 					}
 				}
 			}
@@ -100,11 +100,11 @@ namespace Designer3DLib.CustomServices
 			{
 				// The designer's null scene element is turned into a real null so the selection is
 				// cleared rather than set to the marker.
-				set = e.Parameter != Designer3D.NullSceneElement ? e.Parameter : null;
-				selection = AttachedServices.GetServiceByKey<ISelectionBehaviour>(set, this);
+				item = e.Parameter != Designer3D.NullSceneElement ? e.Parameter : null;
+				selection = AttachedServices.GetServiceByKey<ISelectionBehaviour>(item, this);
 				if (selection != null)
 				{
-					selection.SelectItem(set, true);
+					selection.SelectItem(item, true);
 				}
 			}
 			_selecting = false;
@@ -160,18 +160,18 @@ namespace Designer3DLib.CustomServices
 		/// </summary>
 		public void RemoveGizmoAt(int index)
 		{
-			var pair = _gizmos[index];
-			var gizmoVisualPair = pair as Visual3D;
-			if (gizmoVisualPair == null)
-				throw new ArgumentException(string.Format(Exceptions.GizmoMustBeVisual3D, pair));
+			var gizmo = _gizmos[index];
+			var gizmoVisual = gizmo as Visual3D;
+			if (gizmoVisual == null)
+				throw new ArgumentException(string.Format(Exceptions.GizmoMustBeVisual3D, gizmo));
 			_gizmos.RemoveAt(index);
 			IOverlayHostGizmoAttachment gizmoAttach = AttachedServices.GetService<IOverlayHostGizmoAttachment, OverlayHostAttachment>(this);
-			gizmoAttach.AttachGizmo(null, pair);
-			((DependencyObject)pair).ClearValue(OverlayServices.OverlayProperty);
-			if (VisualTreeHelper.GetParent(gizmoVisualPair) == _PART_GizmoHost)
+			gizmoAttach.AttachGizmo(null, gizmo);
+			((DependencyObject)gizmo).ClearValue(OverlayServices.OverlayProperty);
+			if (VisualTreeHelper.GetParent(gizmoVisual) == _PART_GizmoHost)
 			{
-				_PART_GizmoHost.Children.Remove(gizmoVisualPair);
-				Viewport3DHelper.NofityParentChanged(gizmoVisualPair, false);
+				_PART_GizmoHost.Children.Remove(gizmoVisual);
+				Viewport3DHelper.NofityParentChanged(gizmoVisual, false);
 			}
 		}
 
@@ -289,21 +289,21 @@ namespace Designer3DLib.CustomServices
 				return null;
 
 			IInteractive3D interactive;
-			Visual3D i3d;
+			Visual3D interactivePart;
 			Matrix3D transform;
 			foreach (IGizmo3D gizmo in this)
 			{
 				interactive = AttachedServices.GetService<IInteractive3D>(gizmo);
 				if (interactive != null)
 				{
-					i3d = interactive.HitTest(result.VisualHit);
-					if (i3d != null)
+					interactivePart = interactive.HitTest(result.VisualHit);
+					if (interactivePart != null)
 					{
 						// Converts the hit point from the hit visual's space into the space of the
 						// interactive part the gizmo returned, so the contact point is local to
 						// the handle.
-						transform = MatrixHelper.GetVisualToVisualTransform(hitResult.VisualHit, i3d);
-						return new InteractiveResult() { Gizmo = gizmo, ContactPoint = new ContactPoint3D(i3d, transform.Transform(result.PointHit)) };
+						transform = MatrixHelper.GetVisualToVisualTransform(hitResult.VisualHit, interactivePart);
+						return new InteractiveResult() { Gizmo = gizmo, ContactPoint = new ContactPoint3D(interactivePart, transform.Transform(result.PointHit)) };
 					}
 				}
 			}
@@ -345,12 +345,10 @@ namespace Designer3DLib.CustomServices
 			// Works on a copy of the list, so refresh handlers may add or remove gizmos without
 			// breaking the loop.
 			List<IGizmo3D> gizmos = new List<IGizmo3D>(this);
-			IGizmo3D gizmo;
 			if (updateGizmo == null)
 			{
-				foreach (var pair in gizmos)
+				foreach (var gizmo in gizmos)
 				{
-					gizmo = pair;
 					// Every gizmo is refreshed before any layout runs, so strategies see refreshed
 					// state.
 					AttachedServices.CallService<IRefreshNotify>(new object[] { gizmo }, (refresh) => refresh.Refresh());
@@ -359,9 +357,8 @@ namespace Designer3DLib.CustomServices
 			else AttachedServices.CallService<IRefreshNotify>(new object[] { updateGizmo }, (refresh) => refresh.Refresh());
 			if (updateGizmo == null)
 			{
-				foreach (var gizmoPair in gizmos)
+				foreach (var gizmo in gizmos)
 				{
-					gizmo = gizmoPair;
 					UpdateStratergy(gizmo);
 				}
 			}
@@ -378,12 +375,12 @@ namespace Designer3DLib.CustomServices
 			if (layout == null)
 				return;
 			// A strategy that returns null puts the gizmo back to identity.
-			var t = layout.GetDesiredTransform(gizmoVisual) ?? Transform3D.Identity;
-			// Despite its name, changed is true when the transform is unchanged; the transform is
-			// assigned only when the matrix differs, which avoids needless render updates.
-			bool changed = t == gizmoVisual.Transform || t.Value == (gizmoVisual.Transform ?? Transform3D.Identity).Value;
-			if (!changed)
-				gizmoVisual.Transform = t;
+			var transform = layout.GetDesiredTransform(gizmoVisual) ?? Transform3D.Identity;
+			// The transform is assigned only when the matrix differs, which avoids needless render
+			// updates.
+			bool unchanged = transform == gizmoVisual.Transform || transform.Value == (gizmoVisual.Transform ?? Transform3D.Identity).Value;
+			if (!unchanged)
+				gizmoVisual.Transform = transform;
 		}
 		#endregion
 	}
