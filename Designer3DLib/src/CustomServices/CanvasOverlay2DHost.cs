@@ -92,13 +92,11 @@ namespace Designer3DLib.CustomServices
             // already current.
             foreach (IGizmo gizmo in gizmos)
             {
-                IGizmo localGizmo = gizmo;
-                AttachedServices.CallService<IRefreshNotify>(new object[] { localGizmo }, refresh=>refresh.Refresh());
+                AttachedServices.CallService<IRefreshNotify>(new object[] { gizmo }, refresh=>refresh.Refresh());
             }
             foreach (IGizmo gizmo in gizmos)
             {
-                IGizmo localGizmo = gizmo;
-                UIElement child = (UIElement)localGizmo;
+                UIElement child = (UIElement)gizmo;
                 Rect childRect = GetCanvasElementRect(child);
 
                 ILayout2DStrategy layoutBehaviour = AttachedServices.GetService<ILayout2DStrategy>(child);
@@ -150,13 +148,13 @@ namespace Designer3DLib.CustomServices
                         Rect otherChildRect = GetCanvasElementRect(otherChild);
                         if (childRect.IntersectsWith(otherChildRect))
                         {
-                            IIntersectionStrategy2D ix=AttachedServices.GetService<IIntersectionStrategy2D>(child);
+                            IIntersectionStrategy2D intersection=AttachedServices.GetService<IIntersectionStrategy2D>(child);
 
-                            if (ix != null)
+                            if (intersection != null)
                             {
                             Rect oldRect = childRect;
                             Rect oldRectOther = otherChildRect;
-                            ix.ResolveIntersecion(ref childRect, ref otherChildRect);
+                            intersection.ResolveIntersecion(ref childRect, ref otherChildRect);
                             // Only real changes set retry, so a strategy that leaves both rects
                             // alone ends the loop.
                             if (oldRect != childRect)
@@ -184,8 +182,7 @@ namespace Designer3DLib.CustomServices
             int positionIndex = 0;
             foreach (IGizmo gizmo in gizmos)
             {
-                IGizmo localGizmo = gizmo;
-                UIElement child = (UIElement)localGizmo;
+                UIElement child = (UIElement)gizmo;
 
                 if (!OverlayServices.GetIsLayoutStratergyEnabled(child))
                 {
@@ -195,7 +192,7 @@ namespace Designer3DLib.CustomServices
                     ISplitoutBehaviour localSplitoutBehaviour = AttachedServices.GetService<ISplitoutBehaviour>(this);
                     if (localSplitoutBehaviour != null)
                     {
-                        localSplitoutBehaviour.Update(localGizmo, positions[positionIndex] ,GetCanvasElementRect(child));
+                        localSplitoutBehaviour.Update(gizmo, positions[positionIndex] ,GetCanvasElementRect(child));
                     }
                 }
 
@@ -397,7 +394,7 @@ namespace Designer3DLib.CustomServices
                     if (position != null) startPosition.Location = position.Value;
                     // Compares the strategy's desired rect with where the gizmo was dropped, to
                     // decide whether it snaps back under layout.
-                    if (localSplitoutBehaviour.CanRestore((IGizmo)e.Item, startPosition, (Rect)GetCanvasElementRect(child)))
+                    if (localSplitoutBehaviour.CanRestore((IGizmo)e.Item, startPosition, GetCanvasElementRect(child)))
                     {
                         localSplitoutBehaviour.Restore((IGizmo)e.Item);
                     }
