@@ -345,7 +345,7 @@ namespace Designer3DLib
 
                 //Attach it...
                 _attachedDirectionalLight = new ModelVisual3D();
-                _attachedDirectionalLight.Content = (Model3D) light;
+                _attachedDirectionalLight.Content = light;
                 viewport.Children.Add(_attachedDirectionalLight);
 
                 //Create the default ambient light and bindings...
@@ -353,7 +353,7 @@ namespace Designer3DLib
 
                 //Attach it...
                 _attachedAmbientLight = new ModelVisual3D();
-                _attachedAmbientLight.Content = (Model3D) light;
+                _attachedAmbientLight.Content = light;
                 viewport.Children.Add(_attachedAmbientLight);
             }
             else

@@ -57,7 +57,7 @@ namespace Designer3DLib.CustomServices
             // the overlay parent's space, and rotation is kept as it is.
             if (bodyViewport != gizmoViewport)
             {
-                transform = ((DependencyObject) Visual).GetVisualToWorldTransform();
+                transform = Visual.GetVisualToWorldTransform();
                 // IgnoreScale defaults to true so gizmos keep their own size whatever the target's
                 // scale.
                 if (IgnoreScale)
@@ -70,7 +70,7 @@ namespace Designer3DLib.CustomServices
             }
             else
             {
-                transform = ((DependencyObject) Visual).GetVisualToWorldTransform();
+                transform = Visual.GetVisualToWorldTransform();
                 if (IgnoreScale)
                     MatrixHelper.RemoveMatrixScale(ref transform);
             }

@@ -40,7 +40,7 @@ namespace Designer3DLib.CustomServices
                 ((UIElement)stringGizmo).MouseDown += (d, e) => Restore(gizmo);
                 SetStringGizmo((DependencyObject)gizmo, stringGizmo);
 
-                ((IOverlayHost)host).AddGizmo<IStringGizmo>(stringGizmo);
+                host.AddGizmo<IStringGizmo>(stringGizmo);
                 return true;
             }
 

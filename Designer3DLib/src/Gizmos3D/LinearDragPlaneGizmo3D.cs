@@ -32,7 +32,7 @@ namespace Designer3DLib.Gizmos3D
             Matrix3D visualToWorld = VisualTreeHelper.GetParent(this).GetVisualToWorldTransform();
             Matrix3D worldToVisual = visualToWorld;
             worldToVisual.Invert();
-            var visualOffset = (Point3D)visualToWorld.GetOffset();
+            var visualOffset = visualToWorld.GetOffset();
             Vector3D pToWorld = ((ProjectionCamera)viewport.Camera).Position - visualOffset ;
             pToWorld = worldToVisual.Transform(pToWorld);
             pToWorld.Normalize();
