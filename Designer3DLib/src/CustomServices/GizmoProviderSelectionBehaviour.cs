@@ -40,8 +40,6 @@ namespace Designer3DLib.CustomServices
                 return false;
             if (select)
             {
-                Action<ISelectionBehaviour> setParent = null;
-                Action<ISelectionBehaviour> doSelection = null;
                 bool result = false;
                 Clear();
                 IGizmo manipulator = AttachedServices.GetServiceByKey<IGizmo>("Manipulator", itemSelectedGizmo);
@@ -52,9 +50,9 @@ namespace Designer3DLib.CustomServices
                     result = true;
                     // The gizmo's behaviour runs first, and the item's behaviour runs only if that
                     // succeeded; either can veto.
-                    AttachedServices.CallService<ISelectionBehaviour>(itemSelectedGizmo, setParent ?? (setParent = selectionBehaviour => result = selectionBehaviour.SelectItem(itemSelected, true)));
+                    AttachedServices.CallService<ISelectionBehaviour>(itemSelectedGizmo, selectionBehaviour => result = selectionBehaviour.SelectItem(itemSelected, true));
                     if (result)
-                        AttachedServices.CallService<ISelectionBehaviour>(itemSelected, doSelection ?? (doSelection = selectionBehaviour => result = selectionBehaviour.SelectItem(itemSelectedGizmo, true)));
+                        AttachedServices.CallService<ISelectionBehaviour>(itemSelected, selectionBehaviour => result = selectionBehaviour.SelectItem(itemSelectedGizmo, true));
                     if (result)
                     {
                         IGizmo3D gizmo3D = manipulator as IGizmo3D;

@@ -27,8 +27,7 @@ namespace Designer3DLib.CustomServices
 
 		public Point3D? GetWorldPosition(Point controllerPoint)
 		{
-			var point = MatrixHelper.GetViewportToWorldTransform(_viewport).Transform(new Point3D(controllerPoint.X, controllerPoint.Y, _viewportZ));
-			return point;
+			return MatrixHelper.GetViewportToWorldTransform(_viewport).Transform(new Point3D(controllerPoint.X, controllerPoint.Y, _viewportZ));
 		}
 
 		#endregion

@@ -50,8 +50,7 @@ namespace Designer3DLib.CustomServices
         {
             IPropertyProxy<Transform3D> localProxy = AttachedServices.GetService<IPropertyProxy<Transform3D>>(true, this);
             Matrix3D matrix = (localProxy.Value ?? Transform3D.Identity).Value * MatrixHelper.GetVisualToWorldTransform(Visual);
-            Transform3D g = new MatrixTransform3D(matrix);
-            return g;
+            return new MatrixTransform3D(matrix);
         }
     }
 }
