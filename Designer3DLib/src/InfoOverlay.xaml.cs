@@ -69,10 +69,10 @@ namespace Designer3DLib
             // A cleared selection, as when the list is reset, selects nothing.
             if (_name.SelectedItem == null)
                 return;
-            IInputElement sender1 = (UIElement)Designer.GetOverlay("Gizmos3D");
-            DependencyObject obj = ((NamedElement)_name.SelectedItem).SceneElement;
-            if (SelectionCommands.SelectItem.CanExecute(obj, sender1))
-                SelectionCommands.SelectItem.Execute(obj, sender1);
+            IInputElement target = (UIElement)Designer.GetOverlay("Gizmos3D");
+            DependencyObject sceneElement = ((NamedElement)_name.SelectedItem).SceneElement;
+            if (SelectionCommands.SelectItem.CanExecute(sceneElement, target))
+                SelectionCommands.SelectItem.Execute(sceneElement, target);
         }
     }
 }

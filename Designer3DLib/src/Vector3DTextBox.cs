@@ -58,26 +58,26 @@ namespace Designer3DLib
 
 		private static void OnVectorPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			var b = ((Vector3DTextBox)d);
+			var textBox = (Vector3DTextBox)d;
 			var value = (Vector3D)e.NewValue;
 
-			if (b._changing)
+			if (textBox._changing)
 				return;
 
-			b._changing = true;
+			textBox._changing = true;
 
 			// Shown with 4 decimals in the current culture, e.g. 1.234567 shows as 1.2346; NaN and
 			// infinity are shown as they are.
-			if (b._xTextBox != null)
-				b._xTextBox.Text = Math.Round(value.X, 4).ToString();
-			if (b._yTextBox != null)
-				b._yTextBox.Text = Math.Round(value.Y, 4).ToString();
-			if (b._zTextBox != null)
-				b._zTextBox.Text = Math.Round(value.Z, 4).ToString();
+			if (textBox._xTextBox != null)
+				textBox._xTextBox.Text = Math.Round(value.X, 4).ToString();
+			if (textBox._yTextBox != null)
+				textBox._yTextBox.Text = Math.Round(value.Y, 4).ToString();
+			if (textBox._zTextBox != null)
+				textBox._zTextBox.Text = Math.Round(value.Z, 4).ToString();
 			// Text follows the new Vector too, without taking the place of a binding on it.
-			b.SetCurrentValue(TextProperty, value.ToString());
+			textBox.SetCurrentValue(TextProperty, value.ToString());
 
-			b._changing = false;
+			textBox._changing = false;
 		}
 
 		public Vector3D Vector
@@ -88,18 +88,18 @@ namespace Designer3DLib
 
 		private static void OnTextPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			var b = ((Vector3DTextBox)d);
+			var textBox = (Vector3DTextBox)d;
 			var value = (string)e.NewValue;
-			if (b._changing)
+			if (textBox._changing)
 				return;
 
 			// Parsed before the guard is set, so text that does not parse leaves the guard clear.
 			var vector = Vector3D.Parse(value);
-			b._changing = true;
-			b.Vector = vector;
-			b._changing = false;
+			textBox._changing = true;
+			textBox.Vector = vector;
+			textBox._changing = false;
 			// The fields are brought to the parsed value, as for any other Vector change.
-			OnVectorPropertyChanged(b, new DependencyPropertyChangedEventArgs(VectorProperty, b.Vector, b.Vector));
+			OnVectorPropertyChanged(textBox, new DependencyPropertyChangedEventArgs(VectorProperty, textBox.Vector, textBox.Vector));
 		}
 
 		#region Properties

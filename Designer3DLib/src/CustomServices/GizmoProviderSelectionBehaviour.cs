@@ -25,14 +25,14 @@ namespace Designer3DLib.CustomServices
             }
             IGizmo itemSelectedGizmo = null;
             IOverlayHost host = (IOverlayHost)OverlayServices.GetOverlayInherited(this);
-            foreach (IGizmo overlay in host)
+            foreach (IGizmo gizmo in host)
             {
-                // The overlay whose "Object" proxy points to the item stands for it; without one
+                // The gizmo whose "Object" proxy points to the item stands for it; without one
                 // the selection fails.
-                IPropertyProxy proxy = AttachedServices.GetServiceByKey<IPropertyProxy>("Object", overlay);
+                IPropertyProxy proxy = AttachedServices.GetServiceByKey<IPropertyProxy>("Object", gizmo);
                 if (proxy != null && proxy.Value == itemSelected)
                 {
-                    itemSelectedGizmo = overlay;
+                    itemSelectedGizmo = gizmo;
                     break;
                 }
             }

@@ -31,8 +31,8 @@ namespace Designer3DLib.CustomServices
 
 		private static void ViewportPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			ViewportAttachmentBase This = (ViewportAttachmentBase)d;
-			This.SetViewport((Viewport3D)e.OldValue, (Viewport3D)e.NewValue);
+			ViewportAttachmentBase attachment = (ViewportAttachmentBase)d;
+			attachment.SetViewport((Viewport3D)e.OldValue, (Viewport3D)e.NewValue);
 		}
 
 		#endregion

@@ -57,18 +57,18 @@ namespace Designer3DLib.Gizmos
             if (_moveGizmo != null)
             {
                 // Visual must already be set here, or this throws.
-                Matrix3D m = Visual.GetVisualToViewportTransform();
-                Point3D p = m.Transform(new Point3D());
-                Point p2 = new Point(p.X, p.Y);
-                Canvas.SetLeft(_moveGizmo, p2.X);
-                Canvas.SetTop(_moveGizmo, p2.Y);
-                Rect r = VisualTreeHelper.GetDescendantBounds(_moveGizmo);
-                p2.X += r.BottomLeft.X;
-                p2.Y += r.BottomLeft.Y;
+                Matrix3D transform = Visual.GetVisualToViewportTransform();
+                Point3D origin = transform.Transform(new Point3D());
+                Point position = new Point(origin.X, origin.Y);
+                Canvas.SetLeft(_moveGizmo, position.X);
+                Canvas.SetTop(_moveGizmo, position.Y);
+                Rect bounds = VisualTreeHelper.GetDescendantBounds(_moveGizmo);
+                position.X += bounds.BottomLeft.X;
+                position.Y += bounds.BottomLeft.Y;
                 if (_controls != null)
                 {
-                    Canvas.SetLeft(_controls, p2.X);
-                    Canvas.SetTop(_controls, p2.Y);
+                    Canvas.SetLeft(_controls, position.X);
+                    Canvas.SetTop(_controls, position.Y);
                 }
             }
         }
