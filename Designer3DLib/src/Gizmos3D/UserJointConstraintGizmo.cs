@@ -37,7 +37,7 @@ namespace Designer3DLib.Gizmos3D
         /// <summary>
         /// Hides the base Joint; the cast throws if the joint given to the base is not a UserJoint.
         /// </summary>
-        public UserJoint Joint
+        public new UserJoint Joint
         {
             get { return (UserJoint) base.Joint; }
         }
