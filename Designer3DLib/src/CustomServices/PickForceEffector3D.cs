@@ -146,9 +146,9 @@ namespace Designer3DLib.CustomServices
         void body_ApplyForce(Body body, BodyForceEventArgs e)
         {
             Matrix3D bodyMatrix = body.Transform.Value;
-            Vector3D accel = _operation.CurrentPosition.WorldPosition - _lastBodyAttachedPosition.WorldPosition;
+            Vector3D stretch = _operation.CurrentPosition.WorldPosition - _lastBodyAttachedPosition.WorldPosition;
             MassMatrix massMatrix = body.MassMatrix;
-            Vector3D bodyForce = accel * (massMatrix.Mass * PickForce);
+            Vector3D bodyForce = stretch * (massMatrix.Mass * PickForce);
             Vector3D bodyDirForce = body.Velocity * (LinearDamper * massMatrix.Mass);
             bodyForce -= bodyDirForce;
             // The lever arm runs from the centre of mass to the grab point, so pulling off-centre

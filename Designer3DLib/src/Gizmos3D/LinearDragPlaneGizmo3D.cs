@@ -33,15 +33,15 @@ namespace Designer3DLib.Gizmos3D
             Matrix3D worldToVisual = visualToWorld;
             worldToVisual.Invert();
             var visualOffset = visualToWorld.GetOffset();
-            Vector3D pToWorld = ((ProjectionCamera)viewport.Camera).Position - visualOffset ;
-            pToWorld = worldToVisual.Transform(pToWorld);
-            pToWorld.Normalize();
+            Vector3D toCamera = ((ProjectionCamera)viewport.Camera).Position - visualOffset ;
+            toCamera = worldToVisual.Transform(toCamera);
+            toCamera.Normalize();
             var up = _direction;
             // If the direction is parallel to the camera vector the cross product is zero and
             // normalizing gives NaN.
-            var right = Vector3D.CrossProduct(up, pToWorld);
+            var right = Vector3D.CrossProduct(up, toCamera);
             right.Normalize();
-            MatrixHelper.SetFrontVector(ref matrix, pToWorld);
+            MatrixHelper.SetFrontVector(ref matrix, toCamera);
             MatrixHelper.SetUpVector(ref matrix, up);
             MatrixHelper.SetRightVector(ref matrix, right);
             matrix.Append(matrixScale);
