@@ -189,10 +189,10 @@ namespace Designer3DLib.CustomServices
                     // For gizmos laid out by hand, the splitout behaviour compares the strategy's
                     // desired rect with the actual one, e.g. desired (10,10) against actual
                     // (200,40).
-                    ISplitoutBehaviour localSplitoutBehaviour = AttachedServices.GetService<ISplitoutBehaviour>(this);
-                    if (localSplitoutBehaviour != null)
+                    ISplitoutBehaviour splitoutBehaviour = AttachedServices.GetService<ISplitoutBehaviour>(this);
+                    if (splitoutBehaviour != null)
                     {
-                        localSplitoutBehaviour.Update(gizmo, positions[positionIndex] ,GetCanvasElementRect(child));
+                        splitoutBehaviour.Update(gizmo, positions[positionIndex] ,GetCanvasElementRect(child));
                     }
                 }
 
@@ -377,26 +377,26 @@ namespace Designer3DLib.CustomServices
 
         private void IDragDropBehaviour_Drop(object sender, DragDropEventArgs e)
         {
-            IDragDropBehaviour localDragDropProvider = (IDragDropBehaviour)sender;
+            IDragDropBehaviour dragDropProvider = (IDragDropBehaviour)sender;
 
             // One-shot handler: it removes itself so a later drag does not stack subscriptions.
-            localDragDropProvider.Drop -= new EventHandler<DragDropEventArgs>(IDragDropBehaviour_Drop);
+            dragDropProvider.Drop -= new EventHandler<DragDropEventArgs>(IDragDropBehaviour_Drop);
 
-            ISplitoutBehaviour localSplitoutBehaviour = AttachedServices.GetService<ISplitoutBehaviour>(this);
-            if (localSplitoutBehaviour != null)
+            ISplitoutBehaviour splitoutBehaviour = AttachedServices.GetService<ISplitoutBehaviour>(this);
+            if (splitoutBehaviour != null)
             {
                 UIElement child = (UIElement)e.Item;
-                ILayout2DStrategy localLayoutBehaviour = AttachedServices.GetService<ILayout2DStrategy>(child);
-                if (localLayoutBehaviour != null)
+                ILayout2DStrategy layoutBehaviour = AttachedServices.GetService<ILayout2DStrategy>(child);
+                if (layoutBehaviour != null)
                 {
 					Rect startPosition = GetCanvasElementRect(child);
-                    Point? position = localLayoutBehaviour.GetDesiredPosition(child.RenderSize);
+                    Point? position = layoutBehaviour.GetDesiredPosition(child.RenderSize);
                     if (position != null) startPosition.Location = position.Value;
                     // Compares the strategy's desired rect with where the gizmo was dropped, to
                     // decide whether it snaps back under layout.
-                    if (localSplitoutBehaviour.CanRestore((IGizmo)e.Item, startPosition, GetCanvasElementRect(child)))
+                    if (splitoutBehaviour.CanRestore((IGizmo)e.Item, startPosition, GetCanvasElementRect(child)))
                     {
-                        localSplitoutBehaviour.Restore((IGizmo)e.Item);
+                        splitoutBehaviour.Restore((IGizmo)e.Item);
                     }
                 }
             }
