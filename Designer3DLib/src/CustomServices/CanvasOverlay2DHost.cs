@@ -92,13 +92,11 @@ namespace Designer3DLib.CustomServices
             // already current.
             foreach (IGizmo gizmo in gizmos)
             {
-                IGizmo localGizmo = gizmo;
-                AttachedServices.CallService<IRefreshNotify>(new object[] { localGizmo }, refresh=>refresh.Refresh());
+                AttachedServices.CallService<IRefreshNotify>(new object[] { gizmo }, refresh=>refresh.Refresh());
             }
             foreach (IGizmo gizmo in gizmos)
             {
-                IGizmo localGizmo = gizmo;
-                UIElement child = (UIElement)localGizmo;
+                UIElement child = (UIElement)gizmo;
                 Rect childRect = GetCanvasElementRect(child);
 
                 ILayout2DStrategy layoutBehaviour = AttachedServices.GetService<ILayout2DStrategy>(child);
@@ -150,13 +148,13 @@ namespace Designer3DLib.CustomServices
                         Rect otherChildRect = GetCanvasElementRect(otherChild);
                         if (childRect.IntersectsWith(otherChildRect))
                         {
-                            IIntersectionStrategy2D ix=AttachedServices.GetService<IIntersectionStrategy2D>(child);
+                            IIntersectionStrategy2D intersection=AttachedServices.GetService<IIntersectionStrategy2D>(child);
 
-                            if (ix != null)
+                            if (intersection != null)
                             {
                             Rect oldRect = childRect;
                             Rect oldRectOther = otherChildRect;
-                            ix.ResolveIntersecion(ref childRect, ref otherChildRect);
+                            intersection.ResolveIntersecion(ref childRect, ref otherChildRect);
                             // Only real changes set retry, so a strategy that leaves both rects
                             // alone ends the loop.
                             if (oldRect != childRect)
@@ -184,18 +182,17 @@ namespace Designer3DLib.CustomServices
             int positionIndex = 0;
             foreach (IGizmo gizmo in gizmos)
             {
-                IGizmo localGizmo = gizmo;
-                UIElement child = (UIElement)localGizmo;
+                UIElement child = (UIElement)gizmo;
 
                 if (!OverlayServices.GetIsLayoutStratergyEnabled(child))
                 {
                     // For gizmos laid out by hand, the splitout behaviour compares the strategy's
                     // desired rect with the actual one, e.g. desired (10,10) against actual
                     // (200,40).
-                    ISplitoutBehaviour localSplitoutBehaviour = AttachedServices.GetService<ISplitoutBehaviour>(this);
-                    if (localSplitoutBehaviour != null)
+                    ISplitoutBehaviour splitoutBehaviour = AttachedServices.GetService<ISplitoutBehaviour>(this);
+                    if (splitoutBehaviour != null)
                     {
-                        localSplitoutBehaviour.Update(localGizmo, positions[positionIndex] ,GetCanvasElementRect(child));
+                        splitoutBehaviour.Update(gizmo, positions[positionIndex] ,GetCanvasElementRect(child));
                     }
                 }
 
@@ -380,26 +377,26 @@ namespace Designer3DLib.CustomServices
 
         private void IDragDropBehaviour_Drop(object sender, DragDropEventArgs e)
         {
-            IDragDropBehaviour localDragDropProvider = (IDragDropBehaviour)sender;
+            IDragDropBehaviour dragDropProvider = (IDragDropBehaviour)sender;
 
             // One-shot handler: it removes itself so a later drag does not stack subscriptions.
-            localDragDropProvider.Drop -= new EventHandler<DragDropEventArgs>(IDragDropBehaviour_Drop);
+            dragDropProvider.Drop -= new EventHandler<DragDropEventArgs>(IDragDropBehaviour_Drop);
 
-            ISplitoutBehaviour localSplitoutBehaviour = AttachedServices.GetService<ISplitoutBehaviour>(this);
-            if (localSplitoutBehaviour != null)
+            ISplitoutBehaviour splitoutBehaviour = AttachedServices.GetService<ISplitoutBehaviour>(this);
+            if (splitoutBehaviour != null)
             {
                 UIElement child = (UIElement)e.Item;
-                ILayout2DStrategy localLayoutBehaviour = AttachedServices.GetService<ILayout2DStrategy>(child);
-                if (localLayoutBehaviour != null)
+                ILayout2DStrategy layoutBehaviour = AttachedServices.GetService<ILayout2DStrategy>(child);
+                if (layoutBehaviour != null)
                 {
 					Rect startPosition = GetCanvasElementRect(child);
-                    Point? position = localLayoutBehaviour.GetDesiredPosition(child.RenderSize);
+                    Point? position = layoutBehaviour.GetDesiredPosition(child.RenderSize);
                     if (position != null) startPosition.Location = position.Value;
                     // Compares the strategy's desired rect with where the gizmo was dropped, to
                     // decide whether it snaps back under layout.
-                    if (localSplitoutBehaviour.CanRestore((IGizmo)e.Item, startPosition, (Rect)GetCanvasElementRect(child)))
+                    if (splitoutBehaviour.CanRestore((IGizmo)e.Item, startPosition, GetCanvasElementRect(child)))
                     {
-                        localSplitoutBehaviour.Restore((IGizmo)e.Item);
+                        splitoutBehaviour.Restore((IGizmo)e.Item);
                     }
                 }
             }
